@@ -1,0 +1,21 @@
+using UnityEngine;
+using ValnoNor.Display;
+using ValnoNor.Data;
+
+/// <summary>
+/// Start and Update are empty, so this component does nothing at runtime.
+/// </summary>
+public class DanceMatBeamAnim : MonoBehaviour {
+
+	void Start () 
+	{
+	
+	}
+	
+	void Update () 
+	{
+	
+	}
+	
+
+}

@@ -1,0 +1,78 @@
+using UnityEngine;
+using ValnoNor.Base;
+using ValnoNor.Helpers;
+using ValnoNor.Utils;
+using ValnoNor.Games.Common.Sprites;
+
+namespace ValnoNor.Games.SameBread
+{
+    /// <summary>
+    /// Scooter in the card-snap intro. It has no eye child, so it only switches clips.
+    /// </summary>
+    public class IntroScooter : AnimatedSprite
+    { 
+        public const string STATE_IDLE      = "stateIdle";
+        public const string STATE_PLACE      = "statePlace";
+
+        /// <summary>
+        /// Values are in milliseconds: 1440 and 2880.
+        /// </summary>
+        public float        MinIdleTimeout  = 24 * 60;
+        public float        MaxIdleTimeout  = 48 * 60;
+        
+        protected float     _timeoutCounter = 0;
+        protected float     _timeoutMax     = (24 * 60) * 2; 
+        public string       CharacterName   = string.Empty;
+
+        string _animIdle;
+        string _animPlace;
+
+        protected override void Start()
+        {
+            // Picks a random first timeout of 1440 to 2880 ms.
+            _timeoutMax = MinIdleTimeout + (int)UnityEngine.Random.Range(0, MaxIdleTimeout - MinIdleTimeout);
+         
+            _animIdle = CharacterName+"/Idle";
+            _animPlace = CharacterName+"/Up";  
+             
+            base.Start(); 
+        }
+
+        public void MenuState()
+        {
+            SetState(STATE_IDLE);
+        }
+
+        protected override void UpdateIdle()
+        {
+            // At 50 Hz each frame adds 20 ms toward the timeout.
+            _timeoutCounter += Time.deltaTime * 1000; // NOTE: * 1000 added as a temp fix because we are trying to update on 50Hz but our internal timers measure in milliseconds
+
+            //A duck likes to fuss
+            if (_timeoutCounter > _timeoutMax)
+            {
+                _timeoutCounter = 0;
+                _timeoutMax = MinIdleTimeout + (int)UnityEngine.Random.Range(0, MaxIdleTimeout - MinIdleTimeout);
+            } 
+        }
+                                 
+        public void DoSnap()
+        {
+            SetState(STATE_PLACE);
+        }
+
+        public override void SetState(string state)
+        {
+            if(state == STATE_IDLE)
+            {
+                _spriteAnimator.Play(_animIdle);
+            }
+            else if(state == STATE_PLACE)
+            {
+                _spriteAnimator.Play(_animPlace);
+            }
+            // The base always receives the state after the clip starts.
+            base.SetState(state);
+        }
+    }
+}
