@@ -1,5 +1,4 @@
 using UnityEngine;
-using ValnoNor.Display;
 using ValnoNor.Data;
 
 /// <summary>

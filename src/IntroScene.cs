@@ -4,7 +4,6 @@ using ValnoNor;
 using ValnoNor.Base;
 using ValnoNor.Scenes;
 using ValnoNor.Controls;
-using ValnoNor.Display;
 using ValnoNor.Data;
 using ValnoNor.Sound;
 using ValnoNor.Animation;

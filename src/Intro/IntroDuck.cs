@@ -31,7 +31,7 @@ namespace ValnoNor.Intro
 			// change.
 			_eye = transform.Find("Eyes").gameObject;
 			
-			_timeoutMax = MinIdleTimeout + (int)Random.Range(0, (MaxIdleTimeout - MinIdleTimeout));
+			_timeoutMax = MinIdleTimeout + (int)UnityEngine.Random.Range(0, (MaxIdleTimeout - MinIdleTimeout));
 			_animIdle = CharacterName + "/Idle";
 			_animOpen = CharacterName + "/Open";
 			_animQuack = CharacterName + "/Quack";
@@ -52,7 +52,7 @@ namespace ValnoNor.Intro
 			if (_timeoutCounter > _timeoutMax)
 			{
 				_timeoutCounter = 0;
-				_timeoutMax = MinIdleTimeout + (int)Random.Range(0, (MaxIdleTimeout - MinIdleTimeout));
+				_timeoutMax = MinIdleTimeout + (int)UnityEngine.Random.Range(0, (MaxIdleTimeout - MinIdleTimeout));
 			}
 		}
 		

@@ -4,7 +4,6 @@ using ValnoNor.Base;
 using ValnoNor.Data;
 using ValnoNor.Scenes;
 using ValnoNor.Controls;
-using ValnoNor.Display;
 using ValnoNor.User;
 using ValnoNor.Stickers;
 using ValnoNor.Animation;

@@ -5,7 +5,6 @@ using ValnoNor.Base;
 using ValnoNor.Controls;
 using ValnoNor.Data;
 using ValnoNor.Games.Common;
-using ValnoNor.Input;
 using ValnoNor.User;
 using ValnoNor.Utils;
 using ValnoNor.WebView;

@@ -493,7 +493,7 @@ namespace ValnoNor.Scenes
                     // Enabling, scrolling and switching to READY happen once, on the frame the
                     // slide-in ends.
                     _carousel.Enable();
-                    _carousel.ScrollOn(2, 0.7f);
+                    _carousel.ScrollToPoint(2, 0.7f);
                     _pageState = PSTATE_READY;
                 }
             }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using ValnoNor.Base;
 using ValnoNor.Controls;
 
-using DynamicText;
 using ValnoNor.Utils;
 
 namespace ValnoNor.Games.Common

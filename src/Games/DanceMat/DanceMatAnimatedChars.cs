@@ -3,7 +3,6 @@ using System;
 using ValnoNor.Data;
 using ValnoNor.Games.Common.Sprites;
 using ValnoNor.Sound;
-using ValnoNor.Display;
 
 namespace ValnoNor.Games.DanceMat
 {

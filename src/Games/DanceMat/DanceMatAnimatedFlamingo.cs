@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using ValnoNor.Data;
-using ValnoNor.Display;
 using ValnoNor.Games.Common.Sprites;
 using ValnoNor.Sound;
 

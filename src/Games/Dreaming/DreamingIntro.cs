@@ -2,17 +2,12 @@ using UnityEngine;
 using System;
 using System.Collections;
 using ValnoNor.Base;
-using ValnoNor.Helpers;
-using ValnoNor.App;
 using ValnoNor.Scenes;
-using ValnoNor.Tracker;
 using ValnoNor.Config;
 using ValnoNor.Sound;
 using ValnoNor.Utils;
 using ValnoNor.Data;
 using ValnoNor.Popups;
-using ValnoNor.ProjectUtils;
-using ValnoNor.UI.Buttons;
 using ValnoNor.Games.Common.Sprites;
 using ValnoNor.Games.Dreaming;
 

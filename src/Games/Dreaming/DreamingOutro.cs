@@ -1,20 +1,13 @@
 using UnityEngine;
 using ValnoNor.Base;
-using ValnoNor.Helpers;
-using ValnoNor.App;
 using ValnoNor.Scenes;
 using ValnoNor.Data;
-using ValnoNor.Tracker;
 using ValnoNor.Config;
 using ValnoNor.Sound;
 using ValnoNor.Utils;
-using ValnoNor.Debug;
 using ValnoNor.Popups;
-using ValnoNor.ProjectUtils;
-using ValnoNor.UI.Buttons;
 using ValnoNor.Games.Common.Sprites;
 using ValnoNor.Games.Dreaming;
-using ValnoNor.Episode2;
 
 namespace ValnoNor.Games.Dreaming
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ValnoNor.App;
 using ValnoNor.Data;
 
 namespace ValnoNor.Games.Dreaming

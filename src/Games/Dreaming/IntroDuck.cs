@@ -1,6 +1,5 @@
 using UnityEngine;
 using ValnoNor.Base;
-using ValnoNor.Helpers;
 using ValnoNor.Utils;
 using ValnoNor.Games.Common.Sprites;
 

@@ -11,7 +11,6 @@ using ValnoNor.Popups;
 using ValnoNor.Games.SameBread;
 using ValnoNor.Cam;
 using ValnoNor.Utils;
-using DynamicText;
 
 namespace ValnoNor.Games.SameBread
 {

@@ -6,7 +6,6 @@ using ValnoNor.Scenes;
 using ValnoNor.Games.Common;
 using ValnoNor.Sound;
 using UnityEngine;
-using DynamicText;
 
 namespace ValnoNor.Games.SameBread
 {

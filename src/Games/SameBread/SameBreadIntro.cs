@@ -3,7 +3,6 @@ using UnityEngine;
 using ValnoNor.Scenes;
 using ValnoNor.Data;
 using ValnoNor.Sound;
-using ValnoNor.Preload;
 using ValnoNor.Popups;
 using ValnoNor.Controls;
 

@@ -4,7 +4,6 @@ using System;
 using ValnoNor.Scenes;
 using ValnoNor.Sound;
 using ValnoNor.Popups;
-using ValnoNor.Preload;
 
 namespace ValnoNor.Games.SameBread
 {

@@ -5,10 +5,7 @@ using ValnoNor.Games.StarSymphony;
 using ValnoNor.Base;
 using ValnoNor.Cam;
 using ValnoNor.Controls;
-using ValnoNor.DynamicText;
-using ValnoNor.Loading;
 using ValnoNor.Popups;
-using ValnoNor.Preload;
 using ValnoNor.Scenes;
 using ValnoNor.Sound;
 

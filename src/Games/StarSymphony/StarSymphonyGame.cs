@@ -4,15 +4,10 @@ using System.Collections;
 
 using ValnoNor.Scenes;
 using ValnoNor.Cam;
-using ValnoNor.Forms;
-using ValnoNor.Serializer;
 using ValnoNor.Popups;
-using ValnoNor.Loading;
-using ValnoNor.Preload;
 using ValnoNor.Controls;
 using ValnoNor.Sound;
 using ValnoNor.Data;
-using ValnoNor.DynamicText;
 using ValnoNor.Games.Common.Sprites;
 
 using ValnoNor.Base;

@@ -1,5 +1,4 @@
 using ValnoNor.Base;
-using ValnoNor.Assets;
 using ValnoNor.Utils;
 using ValnoNor.Sound;
 using UnityEngine;
@@ -7,7 +6,6 @@ using ValnoNor.Data;
 using System.Collections;
 using ValnoNor.Controls;
 using ValnoNor.Popups;
-using ValnoNor.Transitions;
 using ValnoNor.Cam;
 using ValnoNor.Scenes;
 

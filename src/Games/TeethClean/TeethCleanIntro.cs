@@ -1,12 +1,10 @@
 using ValnoNor.Cam;
 using ValnoNor.Base;
-using ValnoNor.Assets;
 using ValnoNor.Data;
 using ValnoNor.Utils;
 using ValnoNor.Sound;
 using UnityEngine;
 using ValnoNor.Popups;
-using ValnoNor.Transitions;
 
 namespace ValnoNor.Games.TeethClean
 {

@@ -1,8 +1,6 @@
 using ValnoNor.Sound;
 using ValnoNor.Data;
 using ValnoNor.Utils;
-using ValnoNor.Controllers;
-using ValnoNor.Components;
 using ValnoNor.Popups;
 
 namespace ValnoNor.Games.TeethClean

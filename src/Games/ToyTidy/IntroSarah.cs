@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-using ValnoNor.Controllers;
 using ValnoNor.Games.Common.Sprites;
 
 namespace ValnoNor.Games.ToyTidy

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using ValnoNor.Controllers;
-using ValnoNor.Components;
 using ValnoNor.Sound;
 
 namespace ValnoNor.Games.ToyTidy

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using ValnoNor.Outro;
 using ValnoNor.Sound;
 using ValnoNor.Popups;
 namespace ValnoNor.Games.ToyTidy

@@ -1,0 +1,62 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using ValnoNor.Base;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Runs the game through the engine stand-in and the scene skeletons, as the player does, with a fresh data folder.
+/// A test fails when the game threw.
+/// </summary>
+public abstract class PlayTest : IDisposable
+{
+	readonly string _data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+	protected PlayTest()
+	{
+		Host.Out = null;
+		Host.Online = true;
+		Host.DataPath = _data;
+		SB_BaseScene.SCENE_CONFIG_OBJECT = null;
+	}
+
+	protected static void Boot(string scene)
+	{
+		Host.Boot(scene);
+		Host.Frame();
+	}
+
+	/// <summary>Starts the program again on the same data, as a second run would.</summary>
+	protected void Restart(string scene)
+	{
+		Host.DataPath = _data;
+		SB_BaseScene.SCENE_CONFIG_OBJECT = null;
+		Boot(scene);
+	}
+
+	protected static void Tap(string name)
+	{
+		var found = Host.FindActive(name);
+		Assert.True(found.Count == 1, "one active " + name + ", found " + found.Count + "\n" + Host.Show());
+		Host.Tap(found[0]);
+	}
+
+	protected static void Wait(float seconds) { Host.Wait(seconds); }
+	protected static string Scene { get { return Application.loadedLevelName; } }
+	protected static T Root<T>() where T : Component { return Host.SceneRoot.GetComponent<T>(); }
+	protected static int Count(string text) { return Host.Lines.Count(l => l.Contains(text)); }
+	protected static bool Printed(string text) { return Count(text) > 0; }
+	/// <summary>Where the line holding that text was printed first, to check an order.</summary>
+	protected static int Line(string text) { return Host.Lines.FindIndex(l => l.Contains(text)); }
+
+	public void Dispose()
+	{
+		var errors = Host.Errors.ToList();
+		Host.Reset();
+		if (Directory.Exists(_data)) Directory.Delete(_data, true);
+		Assert.True(errors.Count == 0, "the game threw: " + string.Join("\n", errors));
+	}
+}
