@@ -2,7 +2,10 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using ValnoNor;
 using ValnoNor.Base;
+using ValnoNor.Data;
+using ValnoNor.User;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -27,6 +30,24 @@ public abstract class PlayTest : IDisposable
 	{
 		Host.Boot(scene);
 		Host.Frame();
+	}
+
+	/// <summary>Goes into a scene as a named child, with the data a scene before would hand it.</summary>
+	protected static SB_ProfileVO Enter(string scene, KeyValueObject config = null)
+	{
+		SB_Globals.nextSceneName = scene;
+		Host.Boot("EmptyLoader");
+		SB_ProfileVO child = SB_UserProfileManager.instance.GetProfileVO(1);
+		if (child.name == "")
+		{
+			child.name = "Ann";
+			child.avatarId = "profile_1";
+			SB_UserProfileManager.instance.SaveProfileData(child);
+		}
+		SB_UserProfileManager.instance.CurrentProfile = child;
+		SB_BaseScene.SCENE_CONFIG_OBJECT = config;
+		Host.Frames(2);
+		return child;
 	}
 
 	/// <summary>Starts the program again on the same data, as a second run would.</summary>
