@@ -167,7 +167,7 @@ namespace UnityEngine
 		public Color color = Color.white;
 	}
 
-	public class Renderer : Component
+	public class Renderer : Component, IDescribe
 	{
 		public bool enabled = true;
 		Material _material;
@@ -185,6 +185,7 @@ namespace UnityEngine
 			}
 		}
 		internal override void OnCloned() { if (_material != null) _material = new Material { mainTexture = _material.mainTexture, color = _material.color }; }
+		string IDescribe.Describe() { Texture t = _material?.mainTexture; return !enabled || t == null ? null : "texture=" + t.width + "x" + t.height; }
 	}
 	public class MeshRenderer : Renderer { }
 
