@@ -281,6 +281,8 @@ namespace UnityEngine
 	public class Animator : Behaviour, ITick, IDescribe
 	{
 		internal Dictionary<string, Clip> clips = new Dictionary<string, Clip>();
+		/// <summary>The default state the skeleton names (entry=State): it plays from the first tick, as does a copy's.</summary>
+		internal string entry;
 		string _state;
 		float _time, _last;
 		public float speed = 1;
@@ -306,8 +308,11 @@ namespace UnityEngine
 			return new AnimatorStateInfo { state = _state, normalizedTime = c.length <= 0 ? 1 : _time / c.length, length = c.length };
 		}
 
+		internal override void OnCloned() { _state = null; }
+
 		void ITick.Tick(float dt)
 		{
+			if (_state == null && entry != null) Play(entry, -1, 0);
 			if (_state == null) return;
 			string state = _state;
 			Clip c = Clip(state);

@@ -120,8 +120,9 @@ namespace ValnoNor.Games.StarSymphony{
 
 		private void PlayMusic(){
 
-			// The looping clip starts only on the first tune; later tunes just raise the pitch.
-			if(_playing == 1){
+			// The looping clip starts on the first tune, or on a tap that cut the start clip short;
+			// later tunes just raise the pitch.
+			if(!_musicChan.isPlaying){
 
 				if( _musicChan != null ){
 					_musicChan.Play();
