@@ -142,13 +142,14 @@ namespace ValnoNor.Controls
 		}
 
 		/// <summary>
-		/// The item pressed now, if it may be taken; it stays selected until unselected or let go.
+		/// The item pressed (where the press began, so a finger drawn out of the strip still holds it), if it may be
+		/// taken; it stays selected until unselected or let go.
 		/// </summary>
 		public SB_CarouselDataItem GetSelected()
 		{
 			if (_selected == null && _enabled && !Paused && Input.GetMouseButton(0) && !_dragged)
 			{
-				SB_CarouselDataItem item = ItemAt(MouseWorld());
+				SB_CarouselDataItem item = ItemAt(_pressed ? _pressPoint : MouseWorld());
 				if (item != null && !item.locked) _selected = item;
 			}
 			return _selected;

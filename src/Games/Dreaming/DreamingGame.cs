@@ -777,6 +777,7 @@ public class DreamingGame : SB_GameScene {
 		// 2 goes to the main menu.
 		switch(_endChoice){
 			case 1:
+				CloseGameOver();
 				StartGame();
 				break;
 			case 0:
