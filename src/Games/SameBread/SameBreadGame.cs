@@ -782,6 +782,7 @@ namespace ValnoNor.Games.SameBread
 			KeyValueObject kvo = new KeyValueObject();
 			kvo.SetKeyValue("skillLevel", _skillLevel);
 			kvo.SetKeyValue("gameId", _gameId);
+			if(_multiPlayer) kvo.SetKeyValue("multi", true);
 			
 			return kvo;
 		}
@@ -802,6 +803,8 @@ namespace ValnoNor.Games.SameBread
 		
 		private void EndGame()
 		{
+			// The two-player game is not a level, so winning it opens none.
+			if(_multiPlayer) _levelslocked = false;
 			GameOver();
 			
 			SB_SoundManager.instance.ClearVOQueue();
