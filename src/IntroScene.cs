@@ -80,7 +80,8 @@ public class IntroScene : SB_GameScene
 	{
 		// Buttons are indexed by skill level, so button i is open when i <= skillLevel.
 		int maxLevel = _gameDataVO.skillLevel;
-		_doUnlock = _gameDataVO.unlockRequired;
+		// After the last level there is no button left to unlock.
+		_doUnlock = _gameDataVO.unlockRequired && _gameDataVO.skillLevel < _btns.Count;
 
 		// The flag is cleared on the data object so the unlock animation plays only once. The
 		// local copy keeps it for this visit.

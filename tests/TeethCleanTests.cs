@@ -1,0 +1,171 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using ValnoNor.Data;
+using ValnoNor.Games.Common.VO;
+using ValnoNor.Games.TeethClean;
+using ValnoNor.User;
+using Xunit;
+
+public class TeethCleanTests : PlayTest
+{
+	static KeyValueObject Config(int skillLevel)
+	{
+		KeyValueObject kvo = new KeyValueObject();
+		kvo.SetKeyValue("gameId", 4);
+		kvo.SetKeyValue("skillLevel", skillLevel);
+		return kvo;
+	}
+
+	static void Until(Func<bool> done, float most)
+	{
+		for (float t = 0; t < most && !done(); t += 1 / 30f) Host.Frame();
+	}
+
+	static Crumb[] Stuck()
+	{
+		return Host.FindActive("Crumb(Clone)").Select(g => g.GetComponent<Crumb>()).Where(c => c.crumbLife > 0).ToArray();
+	}
+
+	static void PointAt(GameObject g)
+	{
+		Vector3 s = Camera.main.WorldToScreenPoint(g.transform.position);
+		Input.MouseMove(s.x, s.y);
+		Host.Frame();
+	}
+
+	static bool Active(string path) { return Host.FindActive(path).Count == 1; }
+
+	/// <summary>Brushes the character on until no crumb is stuck, then waits for the next one or the outro.</summary>
+	static GameObject CleanOne()
+	{
+		int on = Count("SndWoosh");
+		GameObject who = Host.FindActive("Crumb(Clone)")[0].transform.parent.parent.gameObject;
+		for (Crumb[] left = Stuck(); left.Length > 0; left = Stuck())
+		{
+			PointAt(left[0].gameObject);
+			Wait(0.3f);
+		}
+		Assert.True(who.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("ZoomIn"));
+		bool bird = who.name == "Flamingo" || who.name == "Duck";
+		Assert.Equal(bird, Active("Brush/Cloth"));
+		Assert.Equal(!bird, Active("Brush/Brush"));
+		Until(() => Count("SndWoosh") > on || Scene != "TeethCleanGame", 10);
+		return who;
+	}
+
+	[Fact]
+	public void TheLevelMenuStartsTheChosenUnlockedLevel()
+	{
+		Enter("TeethCleanIntro", Config(0));
+		Tap("SkipBtn");
+		Wait(1.5f);
+		Tap("Level2/Btn");
+		Wait(2);
+		Assert.Equal("TeethCleanIntro", Scene);
+
+		Tap("Level1/Btn");
+		Wait(2);
+		Assert.Equal("TeethCleanGame", Scene);
+		Assert.Equal(1, Count("Difficulty1"));
+	}
+
+	[Theory]
+	[InlineData(0, 3)]
+	[InlineData(1, 4)]
+	[InlineData(2, 5)]
+	public void EveryCharacterOfTheLevelIsCleanedBeforeTheOutro(int level, int characters)
+	{
+		Enter("TeethCleanGame", Config(level));
+		Wait(1.1f);
+		GameObject[] cleaned = new GameObject[characters];
+		for (int i = 0; i < characters; i++)
+		{
+			Assert.Equal("TeethCleanGame", Scene);
+			Assert.Equal(i + 1, Count("SndWoosh"));
+			cleaned[i] = CleanOne();
+		}
+		Until(() => Scene == "TeethCleanOutro", 5);
+		Assert.Equal(characters, cleaned.Distinct().Count());
+		Assert.Equal(characters, Count("SndTing"));
+	}
+
+	[Fact]
+	public void ACrumbLoosensOnlyAfterItsContactTime()
+	{
+		Enter("TeethCleanGame", Config(1));
+		Wait(5);
+		GameObject crumb = Host.FindActive("Crumb(Clone)")[0];
+		Vector3 at = crumb.transform.position;
+		PointAt(crumb);
+		Wait(0.6f);
+		Input.MouseMove(100, 700);
+		Wait(1);
+		Assert.Equal(at, crumb.transform.position);
+
+		PointAt(crumb);
+		Wait(0.2f);
+		Assert.True(crumb.transform.position.y > at.y);
+	}
+
+	[Fact]
+	public void HelpFromThePauseMenuShowsTheTutorialAndTheGameHolds()
+	{
+		Enter("TeethCleanGame", Config(0));
+		Wait(5);
+		GameObject crumb = Host.FindActive("Crumb(Clone)")[0];
+		PointAt(crumb);
+		Tap("ui_pause_btn");
+		Wait(1);
+		Tap("howtoplay_btn");
+		Wait(1);
+		TeethCleanHelp help = UnityEngine.Object.FindObjectOfType<TeethCleanHelp>();
+		Assert.True(help.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Tutorial1"));
+		PointAt(crumb);
+		Wait(1);
+		Assert.True(crumb.GetComponent<Crumb>().crumbLife > 0);
+
+		Tap("close_btn");
+		Wait(1);
+		Tap("resume_btn");
+		Wait(1);
+		PointAt(crumb);
+		Wait(0.6f);
+		Assert.True(crumb.GetComponent<Crumb>().crumbLife <= 0);
+	}
+
+	[Theory]
+	[InlineData("ReplayBtn", "TeethCleanIntro")]
+	[InlineData("NextBtn", "DreamingIntro")]
+	[InlineData("MenuBtn", "MainMenu")]
+	public void TheOutroGivesAStickerThenLeadsOn(string button, string scene)
+	{
+		Enter("TeethCleanOutro", Config(0));
+		Wait(12);
+		Assert.Contains("9", SB_UserProfileManager.instance.GetProfileVO(1).collectedStickers.Split(','));
+		Assert.Contains("Sticker @0,100 sprite=sticker_toothbrush", Host.Show());
+
+		Tap(button);
+		Wait(3);
+		Assert.True(Printed("[scene] load " + scene));
+	}
+
+	[Fact]
+	public void ReplayAfterTheLastLevelOpensTheMenuWithEveryLevel()
+	{
+		SB_ProfileVO child = Enter("TeethCleanOutro", Config(2));
+		GameDataVO game = child.gameData.First(g => g.id == 4);
+		game.skillLevel = 3;
+		game.unlockRequired = true;
+		Tap("SkipBtn");
+		Wait(4);
+		Tap("ReplayBtn");
+		Wait(4);
+
+		Assert.Equal("TeethCleanIntro", Scene);
+		Assert.False(Printed("vo_teeth_intro_well"));
+		Tap("Level3/Btn");
+		Wait(2);
+		Assert.Equal("TeethCleanGame", Scene);
+	}
+}
