@@ -1,10 +1,11 @@
 using System.Collections.Generic;
+
 using ValnoNor.Games.Common;
 
 namespace ValnoNor.Games.TeethClean
 {
 	/// <summary>
-	/// Help popup that plays the teeth-cleaning tutorial clip.
+	/// Help popup that plays the game's tutorial screens.
 	/// </summary>
 	public class TeethCleanHelp : Help
 	{
