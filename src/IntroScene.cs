@@ -80,7 +80,8 @@ public class IntroScene : SB_GameScene
 	{
 		// Buttons are indexed by skill level, so button i is open when i <= skillLevel.
 		int maxLevel = _gameDataVO.skillLevel;
-		_doUnlock = _gameDataVO.unlockRequired;
+		// Winning the last level asks for a level past the last button: there is none to unlock.
+		_doUnlock = _gameDataVO.unlockRequired && maxLevel < _btns.Count;
 
 		// The flag is cleared on the data object so the unlock animation plays only once. The
 		// local copy keeps it for this visit.
