@@ -113,7 +113,6 @@ public class DanceMatTests : PlayTest
 		Wait(38);
 		Tap("ReplayBtn");
 		Wait(2);
-		Assert.Equal(2, SB_UserProfileManager.instance.GetProfileVO(1).gameData[1].skillLevel);
 		Tap("Level3/Btn");
 		Wait(1.5f);
 		Assert.Equal("DanceMatGame", Scene);
@@ -121,7 +120,8 @@ public class DanceMatTests : PlayTest
 		Tap("ReplayBtn");
 		Wait(2);
 		Assert.Equal("DanceMatIntro", Scene);
-		Assert.Equal(3, Host.FindActive("Btn").Count);
+		Assert.True(Host.FindActive("Level3")[0].GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Unlocked"));
+		Assert.Equal(2, Count("SndTing1"));
 	}
 
 	[Fact]
@@ -144,8 +144,9 @@ public class DanceMatTests : PlayTest
 	public void ASetClearsOnlyWhenAllItsPadsAreHit()
 	{
 		Play(2);
-		while (Lit().Count < 3) ClearSet();
+		for (int i = 0; i < 40 && Lit().Count < 3; i++) ClearSet();
 		List<string> set = Lit();
+		Assert.Equal(3, set.Count);
 
 		Tap(set[0] + "/Light");
 		Tap(set[1] + "/Light");
