@@ -115,8 +115,7 @@ public class IntroScene : SB_GameScene
 
 	private void PlayUnlock()
 	{
-		// After the highest level is won there is no next button to open.
-		if (_doUnlock == true && _gameDataVO.skillLevel < _btns.Count)
+		if (_doUnlock == true)
 		{
 			// This is the one button that SetupLevelButtons left locked.
 			Animator anim = (_btns[_gameDataVO.skillLevel] as GameObject).GetComponent<Animator>();
