@@ -53,7 +53,7 @@ public static class Program
 				case "up": Point(rest, Input.MouseUp); break;
 				case "type":
 					Input.Type(rest.Replace("\\b", "\b"));
-					Host.Frame();
+					Host.Frames(2);
 					break;
 				case "wait": Host.Wait(float.Parse(rest, CultureInfo.InvariantCulture)); break;
 				case "event":

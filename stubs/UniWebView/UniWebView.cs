@@ -33,20 +33,5 @@ public class UniWebView : MonoBehaviour, IDescribe
 		Host.Print("webview", "load " + url);
 		OnLoadComplete?.Invoke(this, true, null);
 	}
-	/// <summary>What the page would send ("uniwebview://path?key=value"), for the tests.</summary>
-	public void Receive(string raw)
-	{
-		UniWebViewMessage m = new UniWebViewMessage { rawMessage = raw };
-		string rest = raw.Contains("://") ? raw.Substring(raw.IndexOf("://") + 3) : raw;
-		int q = rest.IndexOf('?');
-		m.path = q < 0 ? rest : rest.Substring(0, q);
-		if (q >= 0)
-			foreach (string kv in rest.Substring(q + 1).Split('&'))
-			{
-				int eq = kv.IndexOf('=');
-				if (eq > 0) m.args[kv.Substring(0, eq)] = System.Uri.UnescapeDataString(kv.Substring(eq + 1));
-			}
-		OnReceivedMessage?.Invoke(this, m);
-	}
 	string IDescribe.Describe() { return "webview=" + url + (shown ? "" : " (hidden)"); }
 }

@@ -530,6 +530,8 @@ namespace UnityEngine
 		{
 			Vector3 p = t.position;
 			sb.Append(new string(' ', depth * 2)).Append(t.gameObject.name).Append(" @").Append(Mathf.RoundToInt(p.x)).Append(',').Append(Mathf.RoundToInt(p.y));
+			int rot = Mathf.RoundToInt(t.eulerAngles.z) % 360;
+			if (rot != 0) sb.Append(" rot=").Append(rot);
 			foreach (Component c in t.gameObject.components) { string d = c is IDescribe x ? x.Describe() : null; if (!string.IsNullOrEmpty(d)) sb.Append(' ').Append(d); }
 			sb.Append('\n');
 			foreach (Transform c in t.children) if (c.gameObject.activeSelf) Show(c, depth + 1, sb);

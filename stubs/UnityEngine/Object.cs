@@ -123,19 +123,13 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value) { Host.SendMessage(this, methodName, value, true); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { Host.SendMessage(this, methodName, value, true); }
 
-		/// <summary>An active object by name, or by a path of names from a root ("a/b").</summary>
+		/// <summary>An active object by name, or by a path of names ("a/b"; "/a/b" starts at a root), as in Unity.</summary>
 		public static GameObject Find(string name)
 		{
 			if (name.Contains("/"))
 			{
-				string[] parts = name.TrimStart('/').Split(new[] { '/' }, 2);
-				foreach (GameObject root in Host.Roots())
-				{
-					if (root.name != parts[0] || !root.activeInHierarchy) continue;
-					Transform t = root.transform.Find(parts[1]);
-					if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-				}
-				return null;
+				return Host.objects.FirstOrDefault(g => g.activeInHierarchy &&
+					(name.StartsWith("/") ? "/" + Host.PathOf(g) == name : ("/" + Host.PathOf(g)).EndsWith("/" + name)));
 			}
 			return Host.objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 		}
