@@ -205,7 +205,7 @@ namespace ValnoNor.Scenes{
 			}
 			
 			// Taps are tested against each button's polygon by hand, not through SB_Button events.
-			if (Input.GetMouseButtonUp(0)){
+			if (Input.GetMouseButtonUp(0) && !_popupManager.PopupIsShowing){
 				Vector3 _mPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 				MenuPress(_mPos);
 				resetIdle();
