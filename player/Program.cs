@@ -31,6 +31,7 @@ public static class Program
 			Console.WriteLine("> " + line);
 			if (!Run(line)) break;
 		}
+		Host.Quit();
 		return 0;
 	}
 

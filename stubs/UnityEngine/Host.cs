@@ -517,6 +517,13 @@ namespace UnityEngine
 			Frame();
 		}
 
+		/// <summary>The app quits: OnApplicationQuit, then every object is destroyed, as Unity does on the way out.</summary>
+		public static void Quit()
+		{
+			foreach (MonoBehaviour mb in behaviours.ToList()) if (Runs(mb)) Call(mb, "OnApplicationQuit", null, false);
+			foreach (GameObject g in Roots()) DestroyNow(g, true);
+		}
+
 		/// <summary>The scene and its active objects, with position, sprite and text.</summary>
 		public static string Show()
 		{
