@@ -142,13 +142,14 @@ namespace ValnoNor.Controls
 		}
 
 		/// <summary>
-		/// The item pressed now, if it may be taken; it stays selected until unselected or let go.
+		/// The item pressed (also once the press has left the strip), or the one last tapped, if it may be taken;
+		/// it stays selected until unselected or the next press.
 		/// </summary>
 		public SB_CarouselDataItem GetSelected()
 		{
 			if (_selected == null && _enabled && !Paused && Input.GetMouseButton(0) && !_dragged)
 			{
-				SB_CarouselDataItem item = ItemAt(MouseWorld());
+				SB_CarouselDataItem item = ItemAt(_pressed ? _pressPoint : MouseWorld());
 				if (item != null && !item.locked) _selected = item;
 			}
 			return _selected;
@@ -200,6 +201,7 @@ namespace ValnoNor.Controls
 			{
 				_pressed = true;
 				_dragged = false;
+				_selected = null;
 				_pressPoint = mouse;
 				_lastPoint = mouse;
 			}
@@ -218,9 +220,13 @@ namespace ValnoNor.Controls
 			}
 			else if (Input.GetMouseButtonUp(0))
 			{
+				if (_pressed && !_dragged)
+				{
+					SB_CarouselDataItem item = ItemAt(mouse);
+					_selected = item != null && !item.locked ? item : null;
+				}
 				_pressed = false;
 				_dragged = false;
-				_selected = null;
 			}
 		}
 

@@ -1159,6 +1159,7 @@ namespace ValnoNor.Games.ToyTidy
 
             // While paused or while a popup is open, no game state advances, but the idle timer
             // below keeps running.
+            _carousel.Paused = false;
             if (_userPausedGame || _popupManager.CurrentPopupObject != null)
             {
                 _carousel.Paused = true;
