@@ -114,10 +114,10 @@ public class IntroScene : SB_GameScene
 
 	private void PlayUnlock()
 	{
-		if (_doUnlock == true)
+		// After the highest level is won there is no next button to open.
+		if (_doUnlock == true && _gameDataVO.skillLevel < _btns.Count)
 		{
-			// skillLevel must be a valid index into _btns here. This is the one button that
-			// SetupLevelButtons left locked.
+			// This is the one button that SetupLevelButtons left locked.
 			Animator anim = (_btns[_gameDataVO.skillLevel] as GameObject).GetComponent<Animator>();
 			SB_Button btn = (_btns[_gameDataVO.skillLevel] as GameObject).transform.Find("Btn").gameObject.GetComponent<SB_Button>();
 			tk2dSpriteAnimator lock_anim = (_btns[_gameDataVO.skillLevel] as GameObject).transform.Find("Lock").gameObject.GetComponent<tk2dSpriteAnimator>();
