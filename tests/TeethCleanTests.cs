@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using ValnoNor.Data;
+using ValnoNor.Games.Common;
 using ValnoNor.Games.Common.VO;
 using ValnoNor.Games.TeethClean;
 using ValnoNor.User;
@@ -119,7 +120,7 @@ public class TeethCleanTests : PlayTest
 		Wait(1);
 		Tap("howtoplay_btn");
 		Wait(1);
-		TeethCleanHelp help = UnityEngine.Object.FindObjectOfType<TeethCleanHelp>();
+		GameHelp help = UnityEngine.Object.FindObjectOfType<GameHelp>();
 		Assert.True(help.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Tutorial1"));
 		PointAt(crumb);
 		Wait(1);

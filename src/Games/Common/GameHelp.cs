@@ -1,23 +1,25 @@
 using System.Collections.Generic;
-using ValnoNor.Games.Common;
 
-namespace ValnoNor.Games.StarSymphony
+namespace ValnoNor.Games.Common
 {
 	/// <summary>
-	/// Help popup that plays the prefab's tutorial screens in turn.
+	/// Help popup of a game with no narrated help: plays the prefab's tutorial screens in turn, the first again after
+	/// the last.
 	/// </summary>
-	public class StarSymphonyHelp : Help
+	public class GameHelp : Help
 	{
+		public string[] tutorialScreens = { "Tutorial1" };
+
 		protected override void Start()
 		{
+			_tutorialScreens = new List<string>(tutorialScreens);
 			base.Start();
-			_tutorialScreens = new List<string>(new string[]{"Tutorial1", "Tutorial2"});
 		}
 
 		protected override void UpdateTutorial()
 		{
 			base.UpdateTutorial();
-			if(_animationController.HasPlayed(_tutorialScreens[_currentTutorial]))
+			if (_animationController.HasPlayed(_tutorialScreens[_currentTutorial]))
 			{
 				PlayNextTutorial();
 			}
