@@ -521,7 +521,7 @@ namespace UnityEngine
 		public static void Quit()
 		{
 			foreach (MonoBehaviour mb in behaviours.ToList()) if (Runs(mb)) Call(mb, "OnApplicationQuit", null, false);
-			foreach (GameObject g in Roots()) DestroyNow(g, true);
+			foreach (GameObject g in Roots().OrderBy(g => g.persistent)) DestroyNow(g, true);
 		}
 
 		/// <summary>The scene and its active objects, with position, sprite and text.</summary>
