@@ -8,18 +8,10 @@ using Xunit;
 
 public class DanceMatTests : PlayTest
 {
-	static KeyValueObject Config(int skillLevel)
-	{
-		KeyValueObject config = new KeyValueObject();
-		config.SetKeyValue("gameId", 1);
-		config.SetKeyValue("skillLevel", skillLevel);
-		return config;
-	}
-
 	/// <summary>Into the game at that level, past its intro: the first set is lit.</summary>
 	static void Play(int skillLevel)
 	{
-		Enter("DanceMatGame", Config(skillLevel));
+		Enter("DanceMatGame", GameConfig(1, skillLevel));
 		Wait(2.1f);
 	}
 
@@ -38,7 +30,7 @@ public class DanceMatTests : PlayTest
 	[Fact]
 	public void LevelMenuLoadsTheGameWithTheChosenLevel()
 	{
-		SB_ProfileVO child = Enter("DanceMatIntro", Config(0));
+		SB_ProfileVO child = Enter("DanceMatIntro", GameConfig(1, 0));
 		child.gameData[1].skillLevel = 1;
 		Wait(8.5f);
 		Assert.True(Line("vo_dance_intro_dancemat") < Line("vo_dance_intro_showher"));
@@ -86,7 +78,7 @@ public class DanceMatTests : PlayTest
 	[Fact]
 	public void OutroGivesTheStickerAndNextGoesToToyTidy()
 	{
-		Enter("DanceMatOutro", Config(0));
+		Enter("DanceMatOutro", GameConfig(1, 0));
 		Wait(5);
 		Assert.Equal("sticker_discoball", Host.FindActive("Sticker")[0].GetComponent<tk2dSprite>().CurrentSprite.name);
 		Assert.Contains("3", SB_UserProfileManager.instance.GetProfileVO(1).collectedStickers.Split(','));

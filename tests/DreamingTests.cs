@@ -15,10 +15,7 @@ public class DreamingTests : PlayTest
 		SB_ProfileVO ann = SB_UserProfileManager.instance.GetProfileVO(1);
 		ann.collectedStickers = stickers;
 		SB_UserProfileManager.instance.SaveProfileData(ann);
-		KeyValueObject config = new KeyValueObject();
-		config.SetKeyValue("gameId", 5);
-		config.SetKeyValue("skillLevel", dream);
-		Enter("DreamingGame", config);
+		Enter("DreamingGame", GameConfig(5, dream));
 		Wait(2);
 	}
 

@@ -32,6 +32,15 @@ public abstract class PlayTest : IDisposable
 		Host.Frame();
 	}
 
+	/// <summary>What a game's intro hands its game: the game and the level chosen.</summary>
+	protected static KeyValueObject GameConfig(int gameId, int skillLevel)
+	{
+		KeyValueObject config = new KeyValueObject();
+		config.SetKeyValue("gameId", gameId);
+		config.SetKeyValue("skillLevel", skillLevel);
+		return config;
+	}
+
 	/// <summary>Goes into a scene as a named child, with the data a scene before would hand it.</summary>
 	protected static SB_ProfileVO Enter(string scene, KeyValueObject config = null)
 	{

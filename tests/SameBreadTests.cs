@@ -11,9 +11,7 @@ public class SameBreadTests : PlayTest
 {
 	static KeyValueObject Level(int skill, bool multi = false)
 	{
-		var config = new KeyValueObject();
-		config.SetKeyValue("gameId", 0);
-		config.SetKeyValue("skillLevel", skill);
+		KeyValueObject config = GameConfig(0, skill);
 		if (multi) config.SetKeyValue("multi", true);
 		return config;
 	}

@@ -8,15 +8,6 @@ using Xunit;
 
 public class StarSymphonyTests : PlayTest
 {
-	/// <summary>What the intro hands the game: game 3, and its menu choice as the level.</summary>
-	static KeyValueObject FromIntro()
-	{
-		KeyValueObject config = new KeyValueObject();
-		config.SetKeyValue("gameId", 3);
-		config.SetKeyValue("skillLevel", -1);
-		return config;
-	}
-
 	static StarSymphonyPlayer Player(string name) { return Host.FindActive("Players/" + name)[0].GetComponent<StarSymphonyPlayer>(); }
 	static string Clip(StarSymphonyPlayer p) { return p.GetComponent<tk2dSpriteAnimator>().CurrentClip.name; }
 	static float DonkeyAlpha() { return Host.FindActive("Game/Donkey")[0].GetComponent<tk2dBaseSprite>().color.a; }
@@ -64,7 +55,7 @@ public class StarSymphonyTests : PlayTest
 	[Fact]
 	public void TapsPlayTheCharactersMusicAndTheTickEndsTheGame()
 	{
-		Enter("StarSymphonyGame", FromIntro());
+		Enter("StarSymphonyGame", GameConfig(3, -1));
 		Wait(1.1f);
 		Tap("Duck");
 		Wait(1.1f);
@@ -80,7 +71,7 @@ public class StarSymphonyTests : PlayTest
 	[Fact]
 	public void LayersCycleFromNoneToThreeAndBack()
 	{
-		Enter("StarSymphonyGame", FromIntro());
+		Enter("StarSymphonyGame", GameConfig(3, -1));
 		Wait(1.1f);
 		StarSymphonyPlayer duck = Player("Duck");
 		AudioSource music = duck.GetComponent<AudioSource>();
@@ -118,7 +109,7 @@ public class StarSymphonyTests : PlayTest
 	[Fact]
 	public void StarsAndTheDonkeyFollowTheAverageVolume()
 	{
-		Enter("StarSymphonyGame", FromIntro());
+		Enter("StarSymphonyGame", GameConfig(3, -1));
 		Wait(1.1f);
 		Assert.Equal(0, StarsOver(5));
 		Assert.Equal(0.5f, DonkeyAlpha(), 3);
@@ -142,7 +133,7 @@ public class StarSymphonyTests : PlayTest
 	[Fact]
 	public void OutroGivesTheNextStickerThenReplaysTheGame()
 	{
-		Enter("StarSymphonyOutro", FromIntro());
+		Enter("StarSymphonyOutro", GameConfig(3, -1));
 		Wait(6);
 
 		Assert.Equal("sticker_star", Host.FindActive("StickerCloud/Sticker")[0].GetComponent<tk2dBaseSprite>().CurrentSprite.name);
@@ -155,19 +146,19 @@ public class StarSymphonyTests : PlayTest
 	[Fact]
 	public void OutroLeadsToTheNextGameOrTheMenuOnceTheStickersAreAllWon()
 	{
-		Enter("StarSymphonyOutro", FromIntro());
+		Enter("StarSymphonyOutro", GameConfig(3, -1));
 		Wait(6);
 		Tap("NextBtn");
 		Wait(2);
 		Assert.True(Printed("[scene] load TeethCleanIntro"));
 		Assert.Empty(Host.Errors);
 
-		Enter("StarSymphonyOutro", FromIntro());
+		Enter("StarSymphonyOutro", GameConfig(3, -1));
 		Wait(6);
 		Assert.Equal("-1,7,8", SB_UserProfileManager.instance.GetProfileVO(1).collectedStickers);
 		Assert.Empty(Host.Errors);
 
-		Enter("StarSymphonyOutro", FromIntro());
+		Enter("StarSymphonyOutro", GameConfig(3, -1));
 		Wait(5);
 		Assert.False(Printed("User has won sticker"));
 		Tap("MenuBtn");

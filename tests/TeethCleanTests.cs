@@ -10,14 +10,6 @@ using Xunit;
 
 public class TeethCleanTests : PlayTest
 {
-	static KeyValueObject Config(int skillLevel)
-	{
-		KeyValueObject kvo = new KeyValueObject();
-		kvo.SetKeyValue("gameId", 4);
-		kvo.SetKeyValue("skillLevel", skillLevel);
-		return kvo;
-	}
-
 	static void Until(Func<bool> done, float most)
 	{
 		for (float t = 0; t < most && !done(); t += 1 / 30f) Host.Frame();
@@ -58,7 +50,7 @@ public class TeethCleanTests : PlayTest
 	[Fact]
 	public void TheLevelMenuStartsTheChosenUnlockedLevel()
 	{
-		Enter("TeethCleanIntro", Config(0));
+		Enter("TeethCleanIntro", GameConfig(4, 0));
 		Tap("SkipBtn");
 		Wait(1.5f);
 		Tap("Level2/Btn");
@@ -77,7 +69,7 @@ public class TeethCleanTests : PlayTest
 	[InlineData(2, 5)]
 	public void EveryCharacterOfTheLevelIsCleanedBeforeTheOutro(int level, int characters)
 	{
-		Enter("TeethCleanGame", Config(level));
+		Enter("TeethCleanGame", GameConfig(4, level));
 		Wait(1.1f);
 		GameObject[] cleaned = new GameObject[characters];
 		for (int i = 0; i < characters; i++)
@@ -94,7 +86,7 @@ public class TeethCleanTests : PlayTest
 	[Fact]
 	public void ACrumbLoosensOnlyAfterItsContactTime()
 	{
-		Enter("TeethCleanGame", Config(1));
+		Enter("TeethCleanGame", GameConfig(4, 1));
 		Wait(5);
 		GameObject crumb = Host.FindActive("Crumb(Clone)")[0];
 		Vector3 at = crumb.transform.position;
@@ -112,7 +104,7 @@ public class TeethCleanTests : PlayTest
 	[Fact]
 	public void HelpFromThePauseMenuShowsTheTutorialAndTheGameHolds()
 	{
-		Enter("TeethCleanGame", Config(0));
+		Enter("TeethCleanGame", GameConfig(4, 0));
 		Wait(5);
 		GameObject crumb = Host.FindActive("Crumb(Clone)")[0];
 		PointAt(crumb);
@@ -141,7 +133,7 @@ public class TeethCleanTests : PlayTest
 	[InlineData("MenuBtn", "MainMenu")]
 	public void TheOutroGivesAStickerThenLeadsOn(string button, string scene)
 	{
-		Enter("TeethCleanOutro", Config(0));
+		Enter("TeethCleanOutro", GameConfig(4, 0));
 		Wait(12);
 		Assert.Contains("9", SB_UserProfileManager.instance.GetProfileVO(1).collectedStickers.Split(','));
 		Assert.Contains("Sticker @0,100 sprite=sticker_toothbrush", Host.Show());
@@ -154,7 +146,7 @@ public class TeethCleanTests : PlayTest
 	[Fact]
 	public void ReplayAfterTheLastLevelOpensTheMenuWithEveryLevel()
 	{
-		SB_ProfileVO child = Enter("TeethCleanOutro", Config(2));
+		SB_ProfileVO child = Enter("TeethCleanOutro", GameConfig(4, 2));
 		GameDataVO game = child.gameData.First(g => g.id == 4);
 		game.skillLevel = 3;
 		game.unlockRequired = true;

@@ -10,14 +10,6 @@ public class ToyTidyTests : PlayTest
 {
 	static readonly string[] WrongLines = { "vo_toy_in_notquite", "vo_toy_in_dontthink", "vo_toy_in_different", "vo_toy_in_notthere" };
 
-	static KeyValueObject Config(int skillLevel = -1)
-	{
-		KeyValueObject config = new KeyValueObject();
-		config.SetKeyValue("gameId", 2);
-		if (skillLevel >= 0) config.SetKeyValue("skillLevel", skillLevel);
-		return config;
-	}
-
 	/// <summary>The open gaps, as the board shows them: a guide with no tile over it.</summary>
 	static List<(int type, Vector3 pos)> Gaps()
 	{
@@ -58,7 +50,7 @@ public class ToyTidyTests : PlayTest
 	[Fact]
 	public void LevelMenuOpensTheGameWithThreeGaps()
 	{
-		Enter("ToyTidyIntro", Config());
+		Enter("ToyTidyIntro", GameConfig(2, -1));
 		Tap("SkipBtn");
 		Wait(1.5f);
 		Tap("Level2/Btn");
@@ -77,7 +69,7 @@ public class ToyTidyTests : PlayTest
 	[InlineData(2, 8)]
 	public void EachLevelHasItsGapsAboveTheBottomRow(int level, int gaps)
 	{
-		Enter("ToyTidyGame", Config(level));
+		Enter("ToyTidyGame", GameConfig(2, level));
 		Assert.Equal(gaps, Gaps().Count);
 		Assert.All(Gaps(), g => Assert.True(g.pos.y > -100));
 	}
@@ -85,7 +77,7 @@ public class ToyTidyTests : PlayTest
 	[Fact]
 	public void FillingTheTrackRunsTheTrainAndTidiesTheToysThenTheOutroLoads()
 	{
-		Enter("ToyTidyGame", Config(0));
+		Enter("ToyTidyGame", GameConfig(2, 0));
 		Wait(2);
 		List<(int type, Vector3 pos)> gaps = Gaps();
 
@@ -126,7 +118,7 @@ public class ToyTidyTests : PlayTest
 	[Fact]
 	public void OutroGivesTheNextStickerThenReplayNextOrMenu()
 	{
-		Enter("ToyTidyOutro", Config(0));
+		Enter("ToyTidyOutro", GameConfig(2, 0));
 		Wait(9);
 		Assert.Equal("sticker_train", Sprite(Host.FindActive("StickerCloud/Sticker")[0]));
 		Assert.Contains("5", SB_UserProfileManager.instance.GetProfileVO(1).collectedStickers.Split(','));
@@ -135,7 +127,7 @@ public class ToyTidyTests : PlayTest
 		Wait(2);
 		Assert.True(Printed("[scene] load ToyTidyIntro"));
 
-		Enter("ToyTidyOutro", Config(0));
+		Enter("ToyTidyOutro", GameConfig(2, 0));
 		Tap("SkipBtn");
 		Assert.Equal("sticker_teddy", Sprite(Host.FindActive("StickerCloud/Sticker")[0]));
 		Wait(2);
@@ -143,7 +135,7 @@ public class ToyTidyTests : PlayTest
 		Wait(2);
 		Assert.True(Printed("[scene] load StarSymphonyIntro"));
 
-		Enter("ToyTidyOutro", Config(0));
+		Enter("ToyTidyOutro", GameConfig(2, 0));
 		Tap("SkipBtn");
 		Wait(1.5f);
 		Assert.False(Printed("won sticker"));
@@ -155,7 +147,7 @@ public class ToyTidyTests : PlayTest
 	[Fact]
 	public void APieceFitsOnlyItsGapsTypeAndOnlyInAGap()
 	{
-		Enter("ToyTidyGame", Config(1));
+		Enter("ToyTidyGame", GameConfig(2, 1));
 		Wait(2);
 		(int type, Vector3 pos) gap = Gaps()[0];
 		for (int type = 1; type <= 6; type++) if (type != gap.type) Drag(type, gap.pos);
@@ -173,7 +165,7 @@ public class ToyTidyTests : PlayTest
 	[Fact]
 	public void TheTrainStartsOnlyWhenTheTrackIsWhole()
 	{
-		Enter("ToyTidyGame", Config(0));
+		Enter("ToyTidyGame", GameConfig(2, 0));
 		Wait(2);
 		List<(int type, Vector3 pos)> gaps = Gaps();
 		Drag(gaps[0].type, gaps[0].pos);
