@@ -53,7 +53,6 @@ namespace UnityEngine
 		}
 		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
 		public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
-		public Color GetPixel(int x, int y) { return pixels[Math.Clamp(y, 0, height - 1) * width + Math.Clamp(x, 0, width - 1)]; }
 		/// <summary>Reads from the screen, which is blank here.</summary>
 		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = false) { }
 		public void Apply() { }
@@ -157,14 +156,11 @@ namespace UnityEngine
 		public WebCamTexture(string deviceName, int width, int height, int fps) : this(deviceName, width, height) { }
 		public void Play() { isPlaying = true; }
 		public void Stop() { isPlaying = false; }
-		public void Pause() { isPlaying = false; }
-		public bool didUpdateThisFrame { get { return isPlaying; } }
 	}
 
 	public class Material : Object
 	{
 		public Texture mainTexture;
-		public Color color = Color.white;
 	}
 
 	public class Renderer : Component, IDescribe
@@ -184,7 +180,7 @@ namespace UnityEngine
 				return s != null ? s.GetBounds() : new Bounds(transform.position, Vector3.zero);
 			}
 		}
-		internal override void OnCloned() { if (_material != null) _material = new Material { mainTexture = _material.mainTexture, color = _material.color }; }
+		internal override void OnCloned() { if (_material != null) _material = new Material { mainTexture = _material.mainTexture }; }
 		string IDescribe.Describe() { Texture t = _material?.mainTexture; return !enabled || t == null ? null : "texture=" + t.width + "x" + t.height; }
 	}
 	public class MeshRenderer : Renderer { }
@@ -195,9 +191,7 @@ namespace UnityEngine
 		public Vector2[] uv;
 		public int[] triangles;
 		public void RecalculateNormals() { }
-		public void RecalculateBounds() { }
 	}
-	public class MeshFilter : Component { public Mesh mesh; public Mesh sharedMesh { get { return mesh; } set { mesh = value; } } }
 
 	/// <summary>A 2D shape in its object's space; a point is tested in that space.</summary>
 	public abstract class Collider2D : Behaviour
@@ -286,7 +280,6 @@ namespace UnityEngine
 		internal string entry;
 		string _state;
 		float _time, _last;
-		public float speed = 1;
 
 		public void Play(string state) { Play(state, -1, float.NegativeInfinity); }
 		public void Play(string state, int layer) { Play(state, layer, float.NegativeInfinity); }
@@ -317,7 +310,7 @@ namespace UnityEngine
 			if (_state == null) return;
 			string state = _state;
 			Clip c = Clip(state);
-			_time += dt * speed;
+			_time += dt;
 			float from = _last, to = _time;
 			_last = _time;
 			foreach (var e in c.events.ToList())
@@ -351,7 +344,6 @@ namespace UnityEngine
 		public float volume = 1;
 		public float pitch = 1;
 		public float time;
-		public bool playOnAwake;
 		bool _playing;
 		public bool isPlaying { get { return _playing; } }
 
@@ -392,8 +384,6 @@ namespace UnityEngine.UI
 	public class Text : Behaviour, IDescribe
 	{
 		public string text = "";
-		public Color color = Color.white;
-		public int fontSize = 14;
 		string IDescribe.Describe() { return "text=\"" + text + "\""; }
 	}
 }

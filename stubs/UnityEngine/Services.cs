@@ -14,7 +14,6 @@ namespace UnityEngine
 		public static float deltaTime { get; internal set; } = Host.FrameSeconds;
 		public static float timeScale = 1;
 		public static float time { get { return Host.time; } }
-		public static int frameCount { get { return Host.frameCount; } }
 	}
 
 	public static class Screen
@@ -110,7 +109,6 @@ namespace UnityEngine
 	}
 
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-	public enum RuntimePlatform { LinuxPlayer }
 
 	public static class Application
 	{
@@ -118,13 +116,11 @@ namespace UnityEngine
 		public static void LoadLevel(string name) { Host.LoadLevel(name); }
 		public static string dataPath { get { return Path.Combine(Host.Root, "Assets"); } }
 		public static string persistentDataPath { get { Directory.CreateDirectory(Host.DataPath); return Host.DataPath; } }
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		public static NetworkReachability internetReachability
 		{
 			get { return Host.Online ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable; }
 		}
-		public static readonly List<string> openedUrls = new List<string>();
-		public static void OpenURL(string url) { openedUrls.Add(url); Host.Print("open", url); }
+		public static void OpenURL(string url) { Host.Print("open", url); }
 		/// <summary>Writes a blank picture of the screen under persistentDataPath.</summary>
 		public static void CaptureScreenshot(string fileName)
 		{
