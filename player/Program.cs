@@ -23,6 +23,7 @@ public static class Program
 			else input = new StreamReader(args[i]);
 		}
 		Host.Boot("Intro");
+		UnityEngine.Random.seed = Environment.TickCount;
 		Host.Frame();
 		for (string line; (line = input.ReadLine()) != null;)
 		{
