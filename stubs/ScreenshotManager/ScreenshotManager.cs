@@ -1,5 +1,6 @@
 // Stand-in for the third-party ScreenshotManager script (not its code): Save captures the screen through the engine
-// stand-in into persistentDataPath and then raises ScreenshotFinishedSaving with the file's path.
+// stand-in into persistentDataPath, each picture in a file of its own, and then raises ScreenshotFinishedSaving with
+// the file's path.
 using System;
 using System.Collections;
 using System.IO;
@@ -12,7 +13,9 @@ public static class ScreenshotManager
 	public static IEnumerator Save(string fileName, string albumName = "MyScreenshots", bool callback = false)
 	{
 		yield return new WaitForEndOfFrame();
-		string path = Path.Combine(Application.persistentDataPath, albumName + "_" + fileName + "_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".png");
+		string stem = Path.Combine(Application.persistentDataPath, albumName + "_" + fileName + "_" + DateTime.Now.ToString("yyyyMMddHHmmss"));
+		string path = stem + ".png";
+		for (int n = 2; File.Exists(path); n++) path = stem + "_" + n + ".png";
 		Application.CaptureScreenshot(path);
 		if (callback && ScreenshotFinishedSaving != null) ScreenshotFinishedSaving(path);
 	}
