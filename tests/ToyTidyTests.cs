@@ -35,10 +35,14 @@ public class ToyTidyTests : PlayTest
 		Host.Frame();
 	}
 
-	/// <summary>Drags a piece out of the carousel and lets it go there, then gives the voice time to end.</summary>
+	/// <summary>
+	/// Drags a piece out of the carousel, starting sideways along the strip (all six fit, so it can't scroll), and
+	/// lets it go there, then gives the voice time to end.
+	/// </summary>
 	static void Drag(int type, Vector3 to)
 	{
 		Press(Input.MouseDown, Piece(type));
+		Press(Input.MouseMove, Piece(type) + new Vector3(40, 0, 0));
 		Press(Input.MouseMove, Piece(type) + new Vector3(0, 150, 0));
 		Press(Input.MouseMove, to);
 		Press(Input.MouseUp, to);

@@ -4,9 +4,9 @@ using System.Collections.Generic;
 namespace ValnoNor.Controls
 {
 	/// <summary>
-	/// A strip of items along the bottom of the screen that scrolls sideways when dragged. A press on an item
-	/// selects it (a locked one can't be taken); a press let go without dragging taps it. The carousel's
-	/// BoxCollider2D is the area it takes presses in.
+	/// A strip of items along the bottom of the screen that scrolls sideways when dragged, where they don't all
+	/// fit. A press on an item selects it (a locked one can't be taken); a press let go without dragging taps it.
+	/// The carousel's BoxCollider2D is the area it takes presses in.
 	/// </summary>
 	public class SB_BaseCarousel : MonoBehaviour
 	{
@@ -207,7 +207,7 @@ namespace ValnoNor.Controls
 			}
 			else if (_pressed && Input.GetMouseButton(0))
 			{
-				if (!_dragged && _selected == null && Mathf.Abs(mouse.x - _pressPoint.x) > DRAG_THRESHOLD)
+				if (!_dragged && _selected == null && _minX < _maxX && Mathf.Abs(mouse.x - _pressPoint.x) > DRAG_THRESHOLD)
 				{
 					_dragged = true;
 				}
