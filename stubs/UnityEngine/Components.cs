@@ -81,7 +81,7 @@ namespace UnityEngine
 			return png.ToArray();
 		}
 
-		/// <summary>Reads an 8-bit RGB or RGBA PNG.</summary>
+		/// <summary>Reads an 8-bit RGB or RGBA PNG with unfiltered rows, as EncodeToPNG writes.</summary>
 		public bool LoadImage(byte[] data)
 		{
 			if (data == null || data.Length < 33) return false;
@@ -100,23 +100,12 @@ namespace UnityEngine
 			using (ZLibStream zs = new ZLibStream(idat, CompressionMode.Decompress)) zs.CopyTo(raw);
 			byte[] b = raw.ToArray();
 			int stride = w * channels;
-			byte[] prev = new byte[stride], cur = new byte[stride];
 			Color[] px = new Color[w * h];
 			for (int row = 0; row < h; row++)
 			{
-				int filter = b[row * (stride + 1)];
-				Array.Copy(b, row * (stride + 1) + 1, cur, 0, stride);
-				for (int i = 0; i < stride; i++)
-				{
-					int a = i >= channels ? cur[i - channels] : 0, up = prev[i], ul = i >= channels ? prev[i - channels] : 0;
-					int p = a + up - ul, pa = Math.Abs(p - a), pb = Math.Abs(p - up), pc = Math.Abs(p - ul);
-					int pred = filter == 1 ? a : filter == 2 ? up : filter == 3 ? (a + up) / 2 : filter == 4 ? (pa <= pb && pa <= pc ? a : pb <= pc ? up : ul) : 0;
-					cur[i] = (byte)(cur[i] + pred);
-				}
-				int y = h - 1 - row;
-				for (int x = 0; x < w; x++)
-					px[y * w + x] = new Color(cur[x * channels] / 255f, cur[x * channels + 1] / 255f, cur[x * channels + 2] / 255f, channels == 4 ? cur[x * channels + 3] / 255f : 1f);
-				byte[] t = prev; prev = cur; cur = t;
+				int at = row * (stride + 1) + 1, y = h - 1 - row;
+				for (int x = 0; x < w; x++, at += channels)
+					px[y * w + x] = new Color(b[at] / 255f, b[at + 1] / 255f, b[at + 2] / 255f, channels == 4 ? b[at + 3] / 255f : 1f);
 			}
 			width = w; height = h; pixels = px;
 			return true;
@@ -142,18 +131,14 @@ namespace UnityEngine
 	public struct WebCamDevice
 	{
 		public string name { get; internal set; }
-		public bool isFrontFacing { get; internal set; }
 	}
 
 	/// <summary>The one camera device here: it shows a blank picture.</summary>
 	public class WebCamTexture : Texture2D
 	{
-		public static WebCamDevice[] devices { get { return new[] { new WebCamDevice { name = "Camera", isFrontFacing = true } }; } }
-		public string deviceName;
+		public static WebCamDevice[] devices { get { return new[] { new WebCamDevice { name = "Camera" } }; } }
 		public bool isPlaying { get; private set; }
-		public WebCamTexture() : this("Camera", 640, 480) { }
-		public WebCamTexture(string deviceName, int width, int height) : base(width, height) { this.deviceName = deviceName; }
-		public WebCamTexture(string deviceName, int width, int height, int fps) : this(deviceName, width, height) { }
+		public WebCamTexture(string deviceName, int width, int height) : base(width, height) { }
 		public void Play() { isPlaying = true; }
 		public void Stop() { isPlaying = false; }
 	}
@@ -196,7 +181,6 @@ namespace UnityEngine
 	/// <summary>A 2D shape in its object's space; a point is tested in that space.</summary>
 	public abstract class Collider2D : Behaviour
 	{
-		public bool isTrigger;
 		public Vector2 offset;
 		public Vector2 center { get { return offset; } set { offset = value; } }
 		protected abstract bool Contains(Vector2 local);
@@ -228,13 +212,6 @@ namespace UnityEngine
 			Vector2 h = size / 2;
 			return new[] { new Vector2(-h.x, -h.y), new Vector2(h.x, -h.y), new Vector2(h.x, h.y), new Vector2(-h.x, h.y) };
 		}
-	}
-
-	public class CircleCollider2D : Collider2D
-	{
-		public float radius = 50;
-		protected override bool Contains(Vector2 p) { return p.magnitude <= radius; }
-		protected override IEnumerable<Vector2> Corners() { return new[] { new Vector2(-radius, -radius), new Vector2(radius, radius) }; }
 	}
 
 	public class PolygonCollider2D : Collider2D
@@ -282,7 +259,6 @@ namespace UnityEngine
 		float _time, _last;
 
 		public void Play(string state) { Play(state, -1, float.NegativeInfinity); }
-		public void Play(string state, int layer) { Play(state, layer, float.NegativeInfinity); }
 		public void Play(string state, int layer, float normalizedTime)
 		{
 			if (state == _state && float.IsNegativeInfinity(normalizedTime)) return;
@@ -370,12 +346,6 @@ namespace UnityEngine
 				else { _playing = false; time = 0; }
 			}
 		}
-	}
-
-	public class AudioListener : Behaviour
-	{
-		public static float volume = 1;
-		public static bool pause;
 	}
 }
 

@@ -27,7 +27,6 @@ namespace UnityEngine
 		static string pendingLevel;
 		internal static GameObject sceneRoot;
 		internal static float time;
-		internal static int frameCount;
 
 		static string _root, _dataPath;
 		/// <summary>The checkout: the folder that holds stubs/ and Assets/.</summary>
@@ -70,7 +69,7 @@ namespace UnityEngine
 			foreach (GameObject g in objects.ToList()) DestroyNow(g, false);
 			objects.Clear(); behaviours.Clear(); coroutines.Clear(); destroyQueue.Clear();
 			Lines.Clear(); Errors.Clear();
-			pendingLevel = null; sceneRoot = null; time = 0; frameCount = 0; Time.timeScale = 1;
+			pendingLevel = null; sceneRoot = null; time = 0; Time.timeScale = 1;
 			Application.loadedLevelName = "";
 			Input.Reset();
 			Resources.Clear();
@@ -105,7 +104,6 @@ namespace UnityEngine
 			foreach (Object o in destroyQueue.ToList()) DestroyNow(o, true);
 			destroyQueue.Clear();
 			time += Time.deltaTime;
-			frameCount++;
 			Input.EndFrame();
 		}
 
@@ -239,7 +237,7 @@ namespace UnityEngine
 		{
 			GameObject g = new GameObject(src.name, false);
 			g.isAsset = false;
-			g._activeSelf = src._activeSelf; g.tag = src.tag; g.layer = src.layer; g.skeletonPath = src.skeletonPath;
+			g._activeSelf = src._activeSelf; g.tag = src.tag;
 			Transform t = g.transform, st = src.transform;
 			t.localPosition = st.localPosition; t.localRotation = st.localRotation; t.localScale = st.localScale;
 			if (parent != null) { t._parent = parent; parent.children.Add(t); }

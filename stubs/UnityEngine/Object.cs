@@ -15,7 +15,6 @@ namespace UnityEngine
 		private readonly int _id = _nextId++;
 
 		public virtual string name { get { return _name; } set { _name = value; } }
-		public int GetInstanceID() { return _id; }
 
 		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 		public static bool operator ==(Object a, Object b)
@@ -30,8 +29,6 @@ namespace UnityEngine
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
 		public static void Destroy(Object o) { Host.Destroy(o, false); }
-		public static void Destroy(Object o, float delay) { Host.Destroy(o, false); }
-		public static void DestroyImmediate(Object o) { Host.Destroy(o, true); }
 		public static void DontDestroyOnLoad(Object o)
 		{
 			GameObject go = o as GameObject ?? (o as Component)?.gameObject;
@@ -39,7 +36,6 @@ namespace UnityEngine
 		}
 		public static Object Instantiate(Object original) { return Host.Instantiate(original, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Host.Instantiate(original, position, rotation); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)Host.Instantiate(original, null, null); }
 		public static T FindObjectOfType<T>() where T : Object { return (T)(object)Host.Live<T>().FirstOrDefault(); }
 	}
 
@@ -50,9 +46,7 @@ namespace UnityEngine
 		internal bool _activeSelf = true;
 		internal bool persistent;
 		internal bool isAsset;
-		internal string skeletonPath;
 		public string tag = "Untagged";
-		public int layer;
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { }
@@ -119,7 +113,6 @@ namespace UnityEngine
 		}
 
 		public void SendMessage(string methodName) { Host.SendMessage(this, methodName, null, false); }
-		public void SendMessage(string methodName, object value) { Host.SendMessage(this, methodName, value, true); }
 
 		/// <summary>An active object by name, or by a path of names ("a/b" anywhere, "/a/b" from a root).</summary>
 		public static GameObject Find(string name)
@@ -141,13 +134,10 @@ namespace UnityEngine
 		public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Collider2D collider2D { get { return GetComponent<Collider2D>(); } }
 		public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
 		public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
-		public void SendMessage(string methodName) { _gameObject.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { _gameObject.SendMessage(methodName, value); }
 		/// <summary>Called when the component joins its object; engine components set up their defaults here.</summary>
 		internal virtual void OnAttached() { }
 		/// <summary>Called on the copy made by Instantiate, to copy what a shallow copy shares.</summary>
@@ -172,7 +162,7 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		internal bool awoken, started, enabledCalled;
+		internal bool awoken, started;
 		public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine); }
 		public static void print(object message) { Debug.Log(message); }
 	}
@@ -231,7 +221,7 @@ namespace UnityEngine
 			get { return _parent == null ? localRotation : _parent.rotation * localRotation; }
 			set { localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
 		public Vector3 position
 		{
 			get { return _parent == null ? localPosition : _parent.TransformPoint(localPosition); }

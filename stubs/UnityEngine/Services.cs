@@ -28,12 +28,9 @@ namespace UnityEngine
 		public static int graphicsMemorySize { get { return 1024; } }
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position;
-		public TouchPhase phase;
 	}
 
 	/// <summary>The mouse (and the one touch a tap makes), as the host sets it frame by frame.</summary>
@@ -104,7 +101,7 @@ namespace UnityEngine
 		public static Touch GetTouch(int index)
 		{
 			if (index >= touchCount) throw new ArgumentException("Index out of bounds.");
-			return new Touch { fingerId = 0, position = mousePosition, phase = down ? TouchPhase.Began : up ? TouchPhase.Ended : moved ? TouchPhase.Moved : TouchPhase.Stationary };
+			return new Touch { position = mousePosition };
 		}
 	}
 
@@ -135,10 +132,9 @@ namespace UnityEngine
 		public static void Log(object message) { Host.Print("log", "" + message); }
 		public static void LogWarning(object message) { Host.Print("warning", "" + message); }
 		public static void LogError(object message) { Host.Print("error", "" + message); }
-		public static void LogException(Exception e) { Host.Report(e, "LogException"); }
 	}
 
-	public class AsyncOperation : YieldInstruction { public bool isDone { get { return true; } } }
+	public class AsyncOperation : YieldInstruction { }
 
 	/// <summary>Prefabs come from skeletons under stubs/Resources; sounds, textures and sprite collections the code
 	/// names are blank placeholders made on demand.</summary>
@@ -148,7 +144,6 @@ namespace UnityEngine
 		internal static void Clear() { prefabs.Clear(); }
 
 		public static Object Load(string path) { return Load(path, null); }
-		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path, Type type)
 		{
 			if (type == null || type == typeof(GameObject) || type == typeof(Object))
@@ -207,7 +202,6 @@ namespace UnityEngine
 		}
 		static void Set(string key, string value) { Values[key] = value; Save(); }
 
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out string v) ? v : defaultValue; }
 		public static void SetString(string key, string value) { Set(key, value); }
 		public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue; }

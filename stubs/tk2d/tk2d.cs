@@ -61,7 +61,6 @@ public class tk2dSpriteAnimator : MonoBehaviour, ITick, IDescribe
 	bool _playing;
 
 	public tk2dSpriteAnimationClip CurrentClip { get { return _clip; } }
-	public bool Playing { get { return _playing; } }
 	public tk2dBaseSprite Sprite { get { return GetComponent<tk2dBaseSprite>(); } }
 	public bool IsPlaying(string name) { return _playing && _clip != null && _clip.name == name; }
 	public void Play(string name)
