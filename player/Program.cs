@@ -10,7 +10,7 @@ public static class Program
 {
 	const string Usage =
 		"usage: player [--data DIR] [--offline] [FILE]\n" +
-		"commands: tap NAME | down X Y | move X Y | up X Y | type TEXT | wait SECONDS | event NAME [ARG] | pause | show | quit";
+		"commands: tap NAME | down X Y | move X Y | up X Y | type TEXT | wait SECONDS | pause | show | quit";
 
 	public static int Main(string[] args)
 	{
@@ -58,10 +58,6 @@ public static class Program
 					Host.Frames(2);
 					break;
 				case "wait": Host.Wait(float.Parse(rest, CultureInfo.InvariantCulture)); break;
-				case "event":
-					string[] ev = rest.Split(new[] { ' ' }, 2);
-					Host.Event(ev[0], ev.Length > 1 ? ev[1] : null);
-					break;
 				case "pause": Host.Pause(); break;
 				case "show": Console.WriteLine(Host.Show()); break;
 				case "quit": return false;

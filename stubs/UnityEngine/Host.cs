@@ -498,14 +498,6 @@ namespace UnityEngine
 			Frames(2);
 		}
 
-		/// <summary>An animation event sent to the scene's root.</summary>
-		public static void Event(string name, string arg)
-		{
-			if (sceneRoot == null || !SendMessage(sceneRoot, name, arg, arg != null))
-				Print("warning", "no receiver for " + name + " on the scene root");
-			Frame();
-		}
-
 		/// <summary>The app goes to the background and comes back.</summary>
 		public static void Pause()
 		{
