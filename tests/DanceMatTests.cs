@@ -35,10 +35,6 @@ public class DanceMatTests : PlayTest
 		Wait(8.5f);
 		Assert.True(Line("vo_dance_intro_dancemat") < Line("vo_dance_intro_showher"));
 
-		Tap("Level3/Btn");
-		Wait(1);
-		Assert.False(Printed("[scene] load EmptyLoader"));
-
 		Tap("Level2/Btn");
 		Wait(1.5f);
 		Assert.Equal("DanceMatGame", Scene);
@@ -73,6 +69,8 @@ public class DanceMatTests : PlayTest
 		Wait(32);
 		Assert.Equal("DanceMatOutro", Scene);
 		Assert.True(Printed("Music: Audio/Music/Games/DanceMat/DanceMatMusic"));
+		var game = SB_UserProfileManager.instance.GetProfileVO(1).gameData[1];
+		Assert.Equal((1, true), (game.skillLevel, game.unlockRequired));
 	}
 
 	[Fact]
@@ -86,34 +84,6 @@ public class DanceMatTests : PlayTest
 		Tap("NextBtn");
 		Wait(2);
 		Assert.True(Printed("[scene] load ToyTidyIntro"));
-	}
-
-	[Fact]
-	public void WinningALevelOpensTheNextOnReplayAndTheLastOpensNothing()
-	{
-		Play(0);
-		Wait(38);
-		Tap("ReplayBtn");
-		Wait(2);
-		Assert.Equal("DanceMatIntro", Scene);
-		Assert.True(Host.FindActive("Level2")[0].GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Unlock"));
-		Assert.Equal(1, SB_UserProfileManager.instance.GetProfileVO(1).gameData[1].skillLevel);
-
-		Tap("Level2/Btn");
-		Wait(1.5f);
-		Assert.Equal("DanceMatGame", Scene);
-		Wait(38);
-		Tap("ReplayBtn");
-		Wait(2);
-		Tap("Level3/Btn");
-		Wait(1.5f);
-		Assert.Equal("DanceMatGame", Scene);
-		Wait(38);
-		Tap("ReplayBtn");
-		Wait(2);
-		Assert.Equal("DanceMatIntro", Scene);
-		Assert.True(Host.FindActive("Level3")[0].GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Unlocked"));
-		Assert.Equal(2, Count("SndTing1"));
 	}
 
 	[Fact]

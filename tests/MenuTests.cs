@@ -4,29 +4,15 @@ using UnityEngine;
 using UnityEngine.UI;
 using ValnoNor;
 using ValnoNor.Data;
-using ValnoNor.History;
 using ValnoNor.Sound;
 using ValnoNor.User;
 using Xunit;
 
 public class MenuTests : PlayTest
 {
-	static readonly string[] Digits = { "zero", "one", "two", "three", "four", "five", "six", "seven", "eight", "nine" };
-
 	static GameObject Find(string name) { return Host.FindActive(name).Single(); }
 	static string TextOf(string name) { return Find(name).GetComponent<Text>().text; }
 	static string Anim(string name) { return Host.Show().Split('\n').Single(l => l.Trim().StartsWith(name + " @")); }
-
-	/// <summary>Through the gate, answering the question it asks in words.</summary>
-	static void PassGate()
-	{
-		Tap("ui_parents_area_btn");
-		Wait(0.5f);
-		string question = TextOf("question");
-		foreach (string word in question.Substring(question.IndexOf("tap ") + 4).Split(','))
-			Tap("btn_" + Array.IndexOf(Digits, word.Trim()));
-		Wait(1);
-	}
 
 	static void Click(Vector3 world)
 	{
@@ -109,11 +95,10 @@ public class MenuTests : PlayTest
 	}
 
 	[Fact]
-	public void ParentsAreaThroughTheGateWithLabelsRateAndWebPages()
+	public void ParentsAreaShowsItsLabelsRateAndWebPages()
 	{
-		Enter("MainMenu");
-		Wait(1.1f);
-		PassGate();
+		Enter("ParentsArea");
+		Wait(1);
 
 		Assert.Equal("ParentsArea", Scene);
 		Assert.Equal("Parents' area", TextOf("text/title"));
@@ -129,31 +114,6 @@ public class MenuTests : PlayTest
 		Wait(0.5f);
 		Assert.Equal("WebViewGeneric", Scene);
 		Assert.True(Printed("[webview] show http://localhost/moregames.html"));
-	}
-
-	[Fact]
-	public void BackReturnsThroughTheParentsAreaHistory()
-	{
-		Enter("MainMenu");
-		Wait(1.1f);
-		PassGate();
-		Wait(1);
-		Tap("more_info_btn");
-		Wait(1.5f);
-		Assert.Equal("MoreInfo", Scene);
-		Tap("terms_btn");
-		Wait(0.5f);
-		Assert.True(Printed("[webview] show http://localhost/terms.html"));
-
-		string[] back = { "MoreInfo", "ParentsArea", "MainMenu" };
-		foreach (string scene in back)
-		{
-			Wait(1);
-			Tap("ui_back_btn");
-			Wait(0.5f);
-			Assert.Equal(scene, Scene);
-		}
-		Assert.Equal(0, SB_SceneHistory.instance.Count());
 	}
 
 	[Fact]

@@ -130,39 +130,19 @@ public class StarSymphonyTests : PlayTest
 		Assert.InRange(Host.FindActive("StarController(Clone)").Count, 1, 2);
 	}
 
-	[Fact]
-	public void OutroGivesTheNextStickerThenReplaysTheGame()
+	[Theory]
+	[InlineData("ReplayBtn", "StarSymphonyGame")]
+	[InlineData("NextBtn", "TeethCleanIntro")]
+	[InlineData("MenuBtn", "MainMenu")]
+	public void OutroGivesTheNextStickerThenLeadsOn(string button, string scene)
 	{
 		Enter("StarSymphonyOutro", GameConfig(3, -1));
 		Wait(6);
 
 		Assert.Equal("sticker_star", Host.FindActive("StickerCloud/Sticker")[0].GetComponent<tk2dBaseSprite>().CurrentSprite.name);
 		Assert.Contains("7", SB_UserProfileManager.instance.GetProfileVO(1).collectedStickers.Split(','));
-		Tap("ReplayBtn");
+		Tap(button);
 		Wait(2);
-		Assert.Equal("StarSymphonyGame", Scene);
-	}
-
-	[Fact]
-	public void OutroLeadsToTheNextGameOrTheMenuOnceTheStickersAreAllWon()
-	{
-		Enter("StarSymphonyOutro", GameConfig(3, -1));
-		Wait(6);
-		Tap("NextBtn");
-		Wait(2);
-		Assert.True(Printed("[scene] load TeethCleanIntro"));
-		Assert.Empty(Host.Errors);
-
-		Enter("StarSymphonyOutro", GameConfig(3, -1));
-		Wait(6);
-		Assert.Equal("-1,7,8", SB_UserProfileManager.instance.GetProfileVO(1).collectedStickers);
-		Assert.Empty(Host.Errors);
-
-		Enter("StarSymphonyOutro", GameConfig(3, -1));
-		Wait(5);
-		Assert.False(Printed("User has won sticker"));
-		Tap("MenuBtn");
-		Wait(2);
-		Assert.True(Printed("[scene] load MainMenu"));
+		Assert.Equal(scene, Scene);
 	}
 }

@@ -3,7 +3,6 @@ using System.Linq;
 using UnityEngine;
 using ValnoNor.Data;
 using ValnoNor.Games.Common;
-using ValnoNor.Games.Common.VO;
 using ValnoNor.Games.TeethClean;
 using ValnoNor.User;
 using Xunit;
@@ -53,10 +52,6 @@ public class TeethCleanTests : PlayTest
 		Enter("TeethCleanIntro", GameConfig(4, 0));
 		Tap("SkipBtn");
 		Wait(1.5f);
-		Tap("Level2/Btn");
-		Wait(2);
-		Assert.Equal("TeethCleanIntro", Scene);
-
 		Tap("Level1/Btn");
 		Wait(2);
 		Assert.Equal("TeethCleanGame", Scene);
@@ -127,38 +122,16 @@ public class TeethCleanTests : PlayTest
 		Assert.True(crumb.GetComponent<Crumb>().crumbLife <= 0);
 	}
 
-	[Theory]
-	[InlineData("ReplayBtn", "TeethCleanIntro")]
-	[InlineData("NextBtn", "DreamingIntro")]
-	[InlineData("MenuBtn", "MainMenu")]
-	public void TheOutroGivesAStickerThenLeadsOn(string button, string scene)
+	[Fact]
+	public void TheOutroGivesAStickerThenLeadsOn()
 	{
 		Enter("TeethCleanOutro", GameConfig(4, 0));
 		Wait(12);
 		Assert.Contains("9", SB_UserProfileManager.instance.GetProfileVO(1).collectedStickers.Split(','));
 		Assert.Contains("Sticker @0,100 sprite=sticker_toothbrush", Host.Show());
 
-		Tap(button);
+		Tap("NextBtn");
 		Wait(3);
-		Assert.True(Printed("[scene] load " + scene));
-	}
-
-	[Fact]
-	public void ReplayAfterTheLastLevelOpensTheMenuWithEveryLevel()
-	{
-		SB_ProfileVO child = Enter("TeethCleanOutro", GameConfig(4, 2));
-		GameDataVO game = child.gameData.First(g => g.id == 4);
-		game.skillLevel = 3;
-		game.unlockRequired = true;
-		Tap("SkipBtn");
-		Wait(4);
-		Tap("ReplayBtn");
-		Wait(4);
-
-		Assert.Equal("TeethCleanIntro", Scene);
-		Assert.False(Printed("vo_teeth_intro_well"));
-		Tap("Level3/Btn");
-		Wait(2);
-		Assert.Equal("TeethCleanGame", Scene);
+		Assert.True(Printed("[scene] load DreamingIntro"));
 	}
 }

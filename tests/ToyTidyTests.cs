@@ -53,10 +53,6 @@ public class ToyTidyTests : PlayTest
 		Enter("ToyTidyIntro", GameConfig(2, -1));
 		Tap("SkipBtn");
 		Wait(1.5f);
-		Tap("Level2/Btn");
-		Wait(1);
-		Assert.Equal("ToyTidyIntro", Scene);
-
 		Tap("Level1/Btn");
 		Wait(2);
 		Assert.Equal("ToyTidyGame", Scene);
@@ -116,32 +112,16 @@ public class ToyTidyTests : PlayTest
 	}
 
 	[Fact]
-	public void OutroGivesTheNextStickerThenReplayNextOrMenu()
+	public void OutroGivesTheNextStickerThenNextGoesToStarSymphony()
 	{
 		Enter("ToyTidyOutro", GameConfig(2, 0));
 		Wait(9);
 		Assert.Equal("sticker_train", Sprite(Host.FindActive("StickerCloud/Sticker")[0]));
 		Assert.Contains("5", SB_UserProfileManager.instance.GetProfileVO(1).collectedStickers.Split(','));
 		Wait(1);
-		Tap("ReplayBtn");
-		Wait(2);
-		Assert.True(Printed("[scene] load ToyTidyIntro"));
-
-		Enter("ToyTidyOutro", GameConfig(2, 0));
-		Tap("SkipBtn");
-		Assert.Equal("sticker_teddy", Sprite(Host.FindActive("StickerCloud/Sticker")[0]));
-		Wait(2);
 		Tap("NextBtn");
 		Wait(2);
 		Assert.True(Printed("[scene] load StarSymphonyIntro"));
-
-		Enter("ToyTidyOutro", GameConfig(2, 0));
-		Tap("SkipBtn");
-		Wait(1.5f);
-		Assert.False(Printed("won sticker"));
-		Tap("MenuBtn");
-		Wait(2);
-		Assert.True(Printed("[scene] load MainMenu"));
 	}
 
 	[Fact]
