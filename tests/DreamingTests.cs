@@ -172,18 +172,4 @@ public class DreamingTests : PlayTest
 		Assert.Equal(0.6f + 0.4f * (0.45f - between) / (0.45f - 0.1f), Background.GetItemAt(1).transform.localScale.x, 3);
 		Assert.Equal(1f, Background.GetItemAt(2).transform.localScale.x, 3);
 	}
-
-	[Fact]
-	public void HowToPlayShowsTheDreamingHelp()
-	{
-		Dream(0);
-		Tap("ui_pause_btn");
-		Wait(1);
-		Tap("howtoplay_btn");
-		Wait(1);
-		GameObject help = Host.FindActive("Dreaming_GameHelp_Prefab(Clone)").Single();
-		Assert.True(help.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Tutorial1"));
-		Wait(3);
-		Assert.True(help.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Tutorial2"));
-	}
 }

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using ValnoNor;
 using ValnoNor.Data;
 using ValnoNor.Sound;
 using ValnoNor.User;
@@ -81,13 +80,13 @@ public class MenuTests : PlayTest
 		Wait(1.1f);
 		Tap("SB_SoundToggleControls");
 		Assert.True(SB_SoundManager.instance.mute);
-		SB_SoundManager.instance.PlayVoice("Localised/VO/x");
-		Assert.True(Printed("Voice: Localised/VO/x (muted)"));
+		Wait(15);
+		Assert.True(Printed("Voice: Localised/VO/Narrator/vo_menu_tapclock (muted)"));
 		Assert.Contains("sprite=sound_off", Anim("SB_SoundToggleControls"));
 
 		Tap("SB_SoundToggleControls");
-		SB_SoundManager.instance.PlayVoice("Localised/VO/y");
-		Assert.True(Printed("Voice: Localised/VO/y") && !Printed("y (muted)"));
+		Wait(15);
+		Assert.Equal((2, 1), (Count("Voice: Localised/VO/Narrator/vo_menu_tapclock"), Count("vo_menu_tapclock (muted)")));
 
 		Tap("ui_back_btn");
 		Wait(1);
@@ -125,13 +124,8 @@ public class MenuTests : PlayTest
 		Assert.Equal(-162, Find("redeem_code_btn").transform.position.x);
 
 		Host.Online = false;
-		SB_Globals.PLATFORM_ID = SB_BuildPlatforms.Samsung;
-		try
-		{
-			Enter("ParentsArea");
-			Wait(1);
-		}
-		finally { SB_Globals.PLATFORM_ID = SB_BuildPlatforms.GooglePlay; }
+		Enter("ParentsArea");
+		Wait(1);
 		Assert.Empty(Host.FindActive("more_games_btn").Concat(Host.FindActive("rate_app_btn")));
 		Assert.Equal(-81, Find("redeem_code_btn").transform.position.x);
 		Assert.True(Printed("[webview] load file:///android_asset/promo.html"));

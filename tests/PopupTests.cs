@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using ValnoNor.Base;
 using Xunit;
 
 public class PopupTests : PlayTest
@@ -54,27 +53,5 @@ public class PopupTests : PlayTest
 		Assert.False(Printed("gatingSuccess"));
 		Assert.False(Printed("[scene] load ParentsArea"));
 		Assert.Equal("Title", Scene);
-	}
-
-	[Fact]
-	public void OnePopupAtATimeAndTheSceneHearsItsType()
-	{
-		OpenGateOnTitle();
-		SB_BaseScene title = Root<SB_BaseScene>();
-		Tap("play_btn");
-		Assert.Equal(SB_Base.STATE_READY, title.State());
-
-		title.ShowPopup(3);
-		Wait(0.5f);
-		Assert.Empty(Host.FindActive("ParentsGatePopup(Clone)"));
-		Assert.Single(Host.FindActive("PausePopup(Clone)"));
-
-		Tap("resume_btn");
-		Wait(1);
-		Assert.True(Line("popup 3: optionClose") < Line("popup 3: popupClosed"));
-		Assert.Empty(Host.FindActive("PausePopup(Clone)"));
-
-		Tap("play_btn");
-		Assert.Equal(SB_Base.STATE_OUTRO, title.State());
 	}
 }

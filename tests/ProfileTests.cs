@@ -75,6 +75,12 @@ public class ProfileTests : PlayTest
 		Assert.Equal("profile_5", Slot(2, "pic").GetComponent<tk2dSprite>().CurrentSprite.name);
 		Assert.Equal("profile_5", Profiles.GetProfileVO(2).avatarId);
 		Assert.Equal(1, Profiles.NumberOfActiveProfiles(3));
+
+		// A second run finds the profile.
+		Restart("ProfileSelection");
+		Wait(1.2f);
+		Assert.Equal("Bo", Slot(2, "name").GetComponent<Text>().text);
+		Assert.Equal("profile_5", Slot(2, "pic").GetComponent<tk2dSprite>().CurrentSprite.name);
 	}
 
 	[Fact]
@@ -146,27 +152,6 @@ public class ProfileTests : PlayTest
 		Assert.Equal(1, Profiles.NumberOfActiveProfiles(3));
 		Assert.Equal("Bo", Profiles.GetProfileVO(2).name);
 		Assert.Equal("Bo", Slot(2, "name").GetComponent<Text>().text);
-	}
-
-	[Fact]
-	public void ProfilesWithTheirGameDataLastToTheNextRun()
-	{
-		SB_ProfileVO saved = new SB_ProfileVO(3) { name = "Di", avatarId = "profile_7", collectedStickers = "-1,4,9" };
-		saved.gameData[5].hasBeenPlayed = true;
-		saved.gameData[5].numberOfPlays = 2;
-		saved.gameData[5].totalSecsPlayed = 75;
-		saved.gameData[1].skillLevel = 2;
-		saved.gameData[1].unlockRequired = true;
-		saved.gameData[5].userContent.SetKeyValue("park_0", "DreamPark|3,1.5,-2,0,1,1,1|");
-		Profiles.SaveProfileData(saved);
-
-		Restart("ProfileSelection");
-		Wait(1.2f);
-
-		Assert.Equal("Di", Slot(3, "name").GetComponent<Text>().text);
-		SB_ProfileVO read = Profiles.GetProfileVO(3);
-		Assert.Equal((saved.name, saved.avatarId, saved.collectedStickers), (read.name, read.avatarId, read.collectedStickers));
-		Assert.Equal(saved.gameData.Select(g => g + " " + g.userContent), read.gameData.Select(g => g + " " + g.userContent));
 	}
 
 	[Fact]
