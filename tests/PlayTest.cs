@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using ValnoNor;
 using ValnoNor.Base;
 using ValnoNor.Data;
@@ -73,6 +74,17 @@ public abstract class PlayTest : IDisposable
 		Assert.True(found.Count == 1, "one active " + name + ", found " + found.Count + "\n" + Host.Show());
 		Host.Tap(found[0]);
 	}
+
+	/// <summary>The digits the parents' gate asks for, read from its question.</summary>
+	protected static int[] Asked()
+	{
+		string[] digits = { "zero", "one", "two", "three", "four", "five", "six", "seven", "eight", "nine" };
+		string question = Host.FindActive("panel/question")[0].GetComponent<Text>().text;
+		return Array.ConvertAll(question.Substring(question.IndexOf("tap ") + 4).Split(", "), w => Array.IndexOf(digits, w));
+	}
+
+	/// <summary>Answers the parents' gate with the digits it asks for.</summary>
+	protected static void PassGate() { foreach (int digit in Asked()) Tap("btn_" + digit); }
 
 	protected static void Wait(float seconds) { Host.Wait(seconds); }
 	protected static string Scene { get { return Application.loadedLevelName; } }

@@ -1,12 +1,8 @@
-using System;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class PopupTests : PlayTest
 {
-	static readonly string[] Words = { "zero", "one", "two", "three", "four", "five", "six", "seven", "eight", "nine" };
-
 	static void OpenGateOnTitle()
 	{
 		Boot("Title");
@@ -15,19 +11,11 @@ public class PopupTests : PlayTest
 		Wait(0.5f);
 	}
 
-	/// <summary>The digits the gate asks for, read from its question.</summary>
-	static int[] Asked()
-	{
-		string question = Host.FindActive("panel/question")[0].GetComponent<Text>().text;
-		string[] words = question.Substring(question.IndexOf("tap ") + 4).Split(", ");
-		return Array.ConvertAll(words, w => Array.IndexOf(Words, w));
-	}
-
 	[Fact]
 	public void TheRightAnswerOpensTheParentsArea()
 	{
 		OpenGateOnTitle();
-		foreach (int digit in Asked()) Tap("btn_" + digit);
+		PassGate();
 		Wait(0.5f);
 
 		Assert.True(Printed("popup 0: gatingSuccess"));

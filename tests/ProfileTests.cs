@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -34,16 +33,6 @@ public class ProfileTests : PlayTest
 		Tap("ok_btn");
 		Wait(3);
 		Assert.Equal("ProfilePicture", Scene);
-	}
-
-	/// <summary>Passes the parents' gate by reading its question.</summary>
-	static void PassGate()
-	{
-		string[] words = { "zero", "one", "two", "three", "four", "five", "six", "seven", "eight", "nine" };
-		string question = Host.FindActive("panel/question")[0].GetComponent<Text>().text;
-		foreach (string w in question.Substring(question.IndexOf("tap ") + 4).Split(", "))
-			Tap("btn_" + Array.IndexOf(words, w));
-		Wait(1);
 	}
 
 	[Fact]
@@ -134,6 +123,7 @@ public class ProfileTests : PlayTest
 		Tap("btn_profile1_delete");
 		Wait(0.6f);
 		PassGate();
+		Wait(1);
 		Tap("cancel_btn");
 		Wait(1);
 		Assert.Equal(2, Profiles.NumberOfActiveProfiles(3));
@@ -141,6 +131,7 @@ public class ProfileTests : PlayTest
 		Tap("btn_profile1_delete");
 		Wait(0.6f);
 		PassGate();
+		Wait(1);
 		Tap("ok_btn");
 		Wait(1);
 

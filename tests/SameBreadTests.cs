@@ -286,10 +286,7 @@ public class SameBreadTests : PlayTest
 		Wait(0.6f);
 		Tap("parents_btn");
 		Wait(0.6f);
-		string question = Host.FindActive("question")[0].GetComponent<Text>().text;
-		string[] words = { "zero", "one", "two", "three", "four", "five", "six", "seven", "eight", "nine" };
-		foreach (string word in question.Substring(question.IndexOf("tap ") + 4).Split(", "))
-			Tap("btn_" + Array.IndexOf(words, word));
+		PassGate();
 		Wait(0.2f);
 		Assert.Equal("ParentsArea", Scene);
 
