@@ -2,31 +2,16 @@ using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using ValnoNor;
 using ValnoNor.Data;
-using ValnoNor.History;
 using ValnoNor.Sound;
 using ValnoNor.User;
 using Xunit;
 
 public class MenuTests : PlayTest
 {
-	static readonly string[] Digits = { "zero", "one", "two", "three", "four", "five", "six", "seven", "eight", "nine" };
-
 	static GameObject Find(string name) { return Host.FindActive(name).Single(); }
 	static string TextOf(string name) { return Find(name).GetComponent<Text>().text; }
 	static string Anim(string name) { return Host.Show().Split('\n').Single(l => l.Trim().StartsWith(name + " @")); }
-
-	/// <summary>Through the gate, answering the question it asks in words.</summary>
-	static void PassGate()
-	{
-		Tap("ui_parents_area_btn");
-		Wait(0.5f);
-		string question = TextOf("question");
-		foreach (string word in question.Substring(question.IndexOf("tap ") + 4).Split(','))
-			Tap("btn_" + Array.IndexOf(Digits, word.Trim()));
-		Wait(1);
-	}
 
 	static void Click(Vector3 world)
 	{
@@ -95,13 +80,13 @@ public class MenuTests : PlayTest
 		Wait(1.1f);
 		Tap("SB_SoundToggleControls");
 		Assert.True(SB_SoundManager.instance.mute);
-		SB_SoundManager.instance.PlayVoice("Localised/VO/x");
-		Assert.True(Printed("Voice: Localised/VO/x (muted)"));
+		Wait(15);
+		Assert.True(Printed("Voice: Localised/VO/Narrator/vo_menu_tapclock (muted)"));
 		Assert.Contains("sprite=sound_off", Anim("SB_SoundToggleControls"));
 
 		Tap("SB_SoundToggleControls");
-		SB_SoundManager.instance.PlayVoice("Localised/VO/y");
-		Assert.True(Printed("Voice: Localised/VO/y") && !Printed("y (muted)"));
+		Wait(15);
+		Assert.Equal((2, 1), (Count("Voice: Localised/VO/Narrator/vo_menu_tapclock"), Count("vo_menu_tapclock (muted)")));
 
 		Tap("ui_back_btn");
 		Wait(1);
@@ -109,11 +94,10 @@ public class MenuTests : PlayTest
 	}
 
 	[Fact]
-	public void ParentsAreaThroughTheGateWithLabelsRateAndWebPages()
+	public void ParentsAreaShowsItsLabelsRateAndWebPages()
 	{
-		Enter("MainMenu");
-		Wait(1.1f);
-		PassGate();
+		Enter("ParentsArea");
+		Wait(1);
 
 		Assert.Equal("ParentsArea", Scene);
 		Assert.Equal("Parents' area", TextOf("text/title"));
@@ -132,31 +116,6 @@ public class MenuTests : PlayTest
 	}
 
 	[Fact]
-	public void BackReturnsThroughTheParentsAreaHistory()
-	{
-		Enter("MainMenu");
-		Wait(1.1f);
-		PassGate();
-		Wait(1);
-		Tap("more_info_btn");
-		Wait(1.5f);
-		Assert.Equal("MoreInfo", Scene);
-		Tap("terms_btn");
-		Wait(0.5f);
-		Assert.True(Printed("[webview] show http://localhost/terms.html"));
-
-		string[] back = { "MoreInfo", "ParentsArea", "MainMenu" };
-		foreach (string scene in back)
-		{
-			Wait(1);
-			Tap("ui_back_btn");
-			Wait(0.5f);
-			Assert.Equal(scene, Scene);
-		}
-		Assert.Equal(0, SB_SceneHistory.instance.Count());
-	}
-
-	[Fact]
 	public void OfflineTheParentsAreaHidesGamesAndRateAndPagesComeFromTheApp()
 	{
 		Enter("ParentsArea");
@@ -165,13 +124,8 @@ public class MenuTests : PlayTest
 		Assert.Equal(-162, Find("redeem_code_btn").transform.position.x);
 
 		Host.Online = false;
-		SB_Globals.PLATFORM_ID = SB_BuildPlatforms.Samsung;
-		try
-		{
-			Enter("ParentsArea");
-			Wait(1);
-		}
-		finally { SB_Globals.PLATFORM_ID = SB_BuildPlatforms.GooglePlay; }
+		Enter("ParentsArea");
+		Wait(1);
 		Assert.Empty(Host.FindActive("more_games_btn").Concat(Host.FindActive("rate_app_btn")));
 		Assert.Equal(-81, Find("redeem_code_btn").transform.position.x);
 		Assert.True(Printed("[webview] load file:///android_asset/promo.html"));

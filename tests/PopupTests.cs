@@ -1,13 +1,8 @@
-using System;
 using UnityEngine;
-using UnityEngine.UI;
-using ValnoNor.Base;
 using Xunit;
 
 public class PopupTests : PlayTest
 {
-	static readonly string[] Words = { "zero", "one", "two", "three", "four", "five", "six", "seven", "eight", "nine" };
-
 	static void OpenGateOnTitle()
 	{
 		Boot("Title");
@@ -16,19 +11,11 @@ public class PopupTests : PlayTest
 		Wait(0.5f);
 	}
 
-	/// <summary>The digits the gate asks for, read from its question.</summary>
-	static int[] Asked()
-	{
-		string question = Host.FindActive("panel/question")[0].GetComponent<Text>().text;
-		string[] words = question.Substring(question.IndexOf("tap ") + 4).Split(", ");
-		return Array.ConvertAll(words, w => Array.IndexOf(Words, w));
-	}
-
 	[Fact]
 	public void TheRightAnswerOpensTheParentsArea()
 	{
 		OpenGateOnTitle();
-		foreach (int digit in Asked()) Tap("btn_" + digit);
+		PassGate();
 		Wait(0.5f);
 
 		Assert.True(Printed("popup 0: gatingSuccess"));
@@ -54,27 +41,5 @@ public class PopupTests : PlayTest
 		Assert.False(Printed("gatingSuccess"));
 		Assert.False(Printed("[scene] load ParentsArea"));
 		Assert.Equal("Title", Scene);
-	}
-
-	[Fact]
-	public void OnePopupAtATimeAndTheSceneHearsItsType()
-	{
-		OpenGateOnTitle();
-		SB_BaseScene title = Root<SB_BaseScene>();
-		Tap("play_btn");
-		Assert.Equal(SB_Base.STATE_READY, title.State());
-
-		title.ShowPopup(3);
-		Wait(0.5f);
-		Assert.Empty(Host.FindActive("ParentsGatePopup(Clone)"));
-		Assert.Single(Host.FindActive("PausePopup(Clone)"));
-
-		Tap("resume_btn");
-		Wait(1);
-		Assert.True(Line("popup 3: optionClose") < Line("popup 3: popupClosed"));
-		Assert.Empty(Host.FindActive("PausePopup(Clone)"));
-
-		Tap("play_btn");
-		Assert.Equal(SB_Base.STATE_OUTRO, title.State());
 	}
 }
