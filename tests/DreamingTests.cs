@@ -86,10 +86,16 @@ public class DreamingTests : PlayTest
 		Host.Frame();
 		Assert.Equal("Flamingo/Animate", clips.CurrentClip.name);
 
-		Tap("CameraButton");
+		// Two pictures within the same second, pressed at the camera button; a press on the first puts it away.
+		Vector3 camera = Host.FindActive("CameraButton")[0].transform.position;
+		Click(camera);
 		Wait(1);
-		string saved = Host.Lines.First(l => l.Contains("screenshot finished saving to "));
-		Assert.True(File.Exists(saved.Substring(saved.IndexOf(" to ") + 4)));
+		Assert.Single(Host.FindActive("PhotoHolder/Photo"));
+		Click(Vector3.zero);
+		Click(camera);
+		Wait(1);
+		string[] saved = Host.Lines.Where(l => l.Contains("screenshot finished saving to ")).Select(l => l.Substring(l.IndexOf(" to ") + 4)).ToArray();
+		Assert.Equal(2, saved.Distinct().Count(File.Exists));
 		Assert.Single(Host.FindActive("PhotoHolder/Photo"));
 
 		Tap("TickButton");

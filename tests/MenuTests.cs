@@ -13,14 +13,6 @@ public class MenuTests : PlayTest
 	static string TextOf(string name) { return Find(name).GetComponent<Text>().text; }
 	static string Anim(string name) { return Host.Show().Split('\n').Single(l => l.Trim().StartsWith(name + " @")); }
 
-	static void Click(Vector3 world)
-	{
-		Vector3 screen = Camera.main.WorldToScreenPoint(world);
-		Input.MouseDown(screen.x, screen.y);
-		Input.MouseUp(screen.x, screen.y);
-		Host.Frames(2);
-	}
-
 	[Fact]
 	public void MainMenuGreetsPulsesTheFirstUnplayedGameAndATapLoadsItsIntro()
 	{
@@ -140,21 +132,28 @@ public class MenuTests : PlayTest
 	[Fact]
 	public void HelpPagesThroughTheSixGamesWrappingAtBothEnds()
 	{
+		string[] titles = { "Same Bread", "Dance Mat", "Toy Tidy", "Star Symphony", "Teeth Clean", "Dreaming" };
 		Enter("Help");
 		Wait(1);
-		Assert.Equal("Same Bread", TextOf("text/title"));
+		Assert.Equal(titles[0], TextOf("text/title"));
 		Assert.True(Printed("vo_same_help_pictures"));
 		Assert.Empty(Host.FindActive("bg_trans_60pc").Concat(Host.FindActive("close_btn")));
 
-		Tap("prev_btn");
-		Assert.Equal("Dreaming", TextOf("text/title"));
-		Tap("next_btn");
-		Tap("next_btn");
-		Wait(0.1f);
-		Assert.Equal("Dance Mat", TextOf("text/title"));
-		Assert.Equal("DanceMat_GameHelp_Prefab(Clone)", Find("help_holder").transform.GetChild(0).name);
+		// Presses at the buttons' places, over each game's help.
+		Vector3 next = Find("next_btn").transform.position, prev = Find("prev_btn").transform.position;
+		for (int page = 1; page <= 6; page++)
+		{
+			Click(next);
+			Wait(0.1f);
+			Assert.Equal(titles[page % 6], TextOf("text/title"));
+			if (page == 1) Assert.Contains("anim=Tutorial1", Anim("DanceMat_GameHelp_Prefab(Clone)"));
+		}
+		for (int page = 5; page >= 0; page--)
+		{
+			Click(prev);
+			Assert.Equal(titles[page], TextOf("text/title"));
+		}
 		Assert.Equal(1, Find("help_holder").transform.childCount);
-		Assert.Contains("anim=Tutorial1", Anim("DanceMat_GameHelp_Prefab(Clone)"));
 	}
 
 	[Fact]

@@ -75,6 +75,15 @@ public abstract class PlayTest : IDisposable
 		Host.Tap(found[0]);
 	}
 
+	/// <summary>A press at that point of the world, on whatever lies there, as a finger on the screen would.</summary>
+	protected static void Click(Vector3 world)
+	{
+		Vector3 screen = Camera.main.WorldToScreenPoint(world);
+		Input.MouseDown(screen.x, screen.y);
+		Input.MouseUp(screen.x, screen.y);
+		Host.Frames(2);
+	}
+
 	/// <summary>The digits the parents' gate asks for, read from its question.</summary>
 	protected static int[] Asked()
 	{

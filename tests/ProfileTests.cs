@@ -54,8 +54,15 @@ public class ProfileTests : PlayTest
 		Assert.Equal("Bo", Host.FindActive("ProfileNaming/name")[0].GetComponent<Text>().text);
 		Tap("ok_btn");
 		Wait(3);
+		// Presses at their places: a picture, then the parents' button, which opens only the gate.
 		var item = Host.FindActive("CarouselItem(Clone)").First(g => g.GetComponent<tk2dSprite>().CurrentSprite.name == "carousel_5");
-		Host.Tap(item);
+		Click(item.transform.position);
+		Click(Host.FindActive("ui_parents_area_btn")[0].transform.position);
+		Wait(1);
+		Assert.Single(Host.FindActive("ParentsGatePopup(Clone)"));
+		Assert.Equal("profile_5", Host.FindActive("profile2/pic")[0].GetComponent<tk2dSprite>().CurrentSprite.name);
+		Tap("close_btn");
+		Wait(1);
 		Tap("ok_btn");
 		Wait(5);
 
@@ -78,7 +85,7 @@ public class ProfileTests : PlayTest
 		Boot("ProfileSelection");
 		Wait(1.2f);
 		NameNewProfile(1, "Cy");
-		Tap("CameraButton");
+		Click(Host.FindActive("CameraButton")[0].transform.position);
 		Wait(0.6f);
 		Tap("take_btn");
 		Wait(1);
