@@ -219,7 +219,9 @@ public class GameOverScene : SB_GameScene
         {
             var animator = _menu.GetComponent<Animator>();
             
-            if(animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1)
+            // As for the sticker below, the name check stops the finished AnimOn from loading
+            // the next scene before AnimOff has played.
+            if(animator.GetCurrentAnimatorStateInfo(0).IsName("AnimOff") && animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1)
             {
                 LoadNextScene();
             }

@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -44,7 +46,7 @@ public class DreamingTests : PlayTest
 		return string.Join("|", Enumerable.Range(0, Background.MaxItems()).Select(i =>
 		{
 			Transform t = Background.GetItemAt(i).transform;
-			return t.Find("Sticker").GetComponent<DreamObject>().objectId + "," + t.localPosition.x + "," + t.localPosition.y + "," + t.localScale.x;
+			return FormattableString.Invariant($"{t.Find("Sticker").GetComponent<DreamObject>().objectId},{t.localPosition.x},{t.localPosition.y},{t.localScale.x}");
 		}));
 	}
 
@@ -113,7 +115,13 @@ public class DreamingTests : PlayTest
 		Dream(0);
 		Drag(1, 300, 250);
 		Tap("TickButton");
+		// A long frame as the pan's first sweep ends: the pan still comes to its end.
+		Wait(2.3f);
+		Time.timeScale = 10;
+		Host.Frame();
+		Time.timeScale = 1;
 		Wait(9);
+		Assert.False(Background.panning);
 		Tap("BackButton");
 		Wait(2);
 		Assert.Equal(1, Background.MaxItems());
@@ -143,6 +151,8 @@ public class DreamingTests : PlayTest
 	[Fact]
 	public void TheDreamComesBackAsItWasLeftAlsoAfterARestart()
 	{
+		// On a device whose numbers are written with a decimal comma.
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		Dream(0);
 		Drag(1, 300, 250);
 		Drag(2, 512, 584);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -18,6 +19,7 @@ using Xunit;
 public abstract class PlayTest : IDisposable
 {
 	readonly string _data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+	readonly CultureInfo _culture = CultureInfo.CurrentCulture;
 
 	protected PlayTest()
 	{
@@ -106,6 +108,7 @@ public abstract class PlayTest : IDisposable
 	public void Dispose()
 	{
 		var errors = Host.Errors.ToList();
+		CultureInfo.CurrentCulture = _culture;
 		Host.Reset();
 		if (Directory.Exists(_data)) Directory.Delete(_data, true);
 		Assert.True(errors.Count == 0, "the game threw: " + string.Join("\n", errors));

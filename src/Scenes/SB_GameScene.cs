@@ -244,7 +244,7 @@ namespace ValnoNor.Scenes
                         break;
                         
                     case "btn_next":
-                        LogButtonEvent("backpress");
+                        LogButtonEvent("nextgame");
                         MoveToNextGame();
                         break;
                         

@@ -47,9 +47,6 @@ namespace ValnoNor.Utils
             
             if(OnPixelsCopied != null)
                 OnPixelsCopied(tex);
-            
-            if(callback)
-                OnPixelsCopied(tex);
         }
         
         /// <summary>

@@ -34,9 +34,6 @@ namespace ValnoNor.WebView
             // Needs _webView assigned first, because it cleans through it.
             CacheClearCheck();
 
-            _webView.CleanCache();
-            _webView.CleanCookie(null);
-
             string url = SB_Utils.GetNodeValueFromConfigXML("config/links/link", "parents_promo_webview");
             string urlOffline = SB_Utils.GetNodeValueFromConfigXML("config/links/link", "parents_promo_webview_offline");
 

@@ -28,9 +28,12 @@ namespace UnityEngine
 		public static int graphicsMemorySize { get { return 1024; } }
 	}
 
+	public enum TouchPhase { Began, Moved, Stationary, Ended }
+
 	public struct Touch
 	{
 		public Vector2 position;
+		public TouchPhase phase;
 	}
 
 	/// <summary>The mouse (and the one touch a tap makes), as the host sets it frame by frame.</summary>
@@ -101,7 +104,7 @@ namespace UnityEngine
 		public static Touch GetTouch(int index)
 		{
 			if (index >= touchCount) throw new ArgumentException("Index out of bounds.");
-			return new Touch { position = mousePosition };
+			return new Touch { position = mousePosition, phase = down ? TouchPhase.Began : up ? TouchPhase.Ended : moved ? TouchPhase.Moved : TouchPhase.Stationary };
 		}
 	}
 

@@ -48,17 +48,17 @@ namespace ValnoNor.Games.Common
 		/// leaving it on a level that still has to be unlocked.
 		protected void SetupLocks()
 		{
-			// Counts from 1 and advances only on a matching button name, so level buttons must be
-			// named level1_btn, level2_btn and so on with no gaps.
-			int currentLevel = 1;
-			foreach(SB_Button button in buttons)
+			// Level buttons are found by their names, level1_btn, level2_btn and so on, in any
+			// order in the list.
+			for(int currentLevel = 1; currentLevel <= buttons.Count; currentLevel++)
 			{
 				// we need to specifically target level"x"_btn, in order to cater for 
 				// the subsection buttons which are also built from this same function.
 				// parent screens use this level X naming convention so we use this
 				// to determine the order. we can't rely on the order of the list which
 				// is based on the size or position of the buttons.
-				if(button.name == "level" + currentLevel + "_btn")
+				SB_Button button = buttons.Find(b => b.name == "level" + currentLevel + "_btn");
+				if(button != null)
 				{
 					// setup the lock
 					SB_Button btn = button.GetComponent<SB_Button>();
@@ -73,8 +73,6 @@ namespace ValnoNor.Games.Common
 							t.gameObject.SetActive(false);
 						}
 					}
-
-					currentLevel++;
 				}
 			}
 		}
@@ -98,15 +96,15 @@ namespace ValnoNor.Games.Common
 		
 		protected void ApplyLocks()
 		{
-			int currentLevel = 1;
-			foreach(SB_Button button in buttons)
+			for(int currentLevel = 1; currentLevel <= buttons.Count; currentLevel++)
 			{
 				// we need to specifically target level"x"_btn, in order to cater for 
 				// the subsection buttons which are also built from this same function.
 				// parent screens use this level X naming convention so we use this
 				// to determine the order. we can't rely on the order of the list which
 				// is based on the size or position of the buttons.
-				if(button.name == "level" + currentLevel + "_btn")
+				SB_Button button = buttons.Find(b => b.name == "level" + currentLevel + "_btn");
+				if(button != null)
 				{
 					// setup the lock
 					SB_Button btn = button.GetComponent<SB_Button>();
@@ -152,8 +150,6 @@ namespace ValnoNor.Games.Common
 							
 						}
 					}
-					
-					currentLevel++;
 				}
 			}
 		}

@@ -455,11 +455,10 @@ namespace ValnoNor.Games.DanceMat
 
 			if (_gameState == GSTATE_PLAYING)
 			{
-				// Mouse button indices are checked per touch index, so only the first few touches
-				// register as new presses.
+				// Every touch that began this frame is a new press, whichever finger made it.
 				for (int i = 0; i < Input.touchCount; i++)
 				{
-					if (Input.GetMouseButtonDown(i))
+					if (Input.GetTouch(i).phase == TouchPhase.Began)
 					{
 						Vector3 tpos = Camera.main.ScreenToWorldPoint(Input.GetTouch(i).position);
 

@@ -1,6 +1,7 @@
 using ValnoNor.Base;
 using ValnoNor.Games.Common.Sprites;
 using UnityEngine;
+using System.Globalization;
 
 namespace ValnoNor.Games.Dreaming
 {
@@ -159,12 +160,12 @@ namespace ValnoNor.Games.Dreaming
 		}
 
 		/// <summary>
-		/// Comma list of id, then parent local position and scale, x y z each.
+		/// Comma list of id, then parent local position and scale, x y z each, with '.' decimals on any device.
 		/// </summary>
 		public string DataString()
 		{
 			GameObject mat = gameObject.transform.parent.gameObject;
-			string ds = objectId + "," + mat.transform.localPosition.x + "," + mat.transform.localPosition.y + "," + mat.transform.localPosition.z + "," + mat.transform.localScale.x + "," + mat.transform.localScale.y + "," + mat.transform.localScale.z;
+			string ds = objectId + "," + mat.transform.localPosition.x.ToString(CultureInfo.InvariantCulture) + "," + mat.transform.localPosition.y.ToString(CultureInfo.InvariantCulture) + "," + mat.transform.localPosition.z.ToString(CultureInfo.InvariantCulture) + "," + mat.transform.localScale.x.ToString(CultureInfo.InvariantCulture) + "," + mat.transform.localScale.y.ToString(CultureInfo.InvariantCulture) + "," + mat.transform.localScale.z.ToString(CultureInfo.InvariantCulture);
 			return ds;
 		}
 

@@ -347,8 +347,8 @@ namespace ValnoNor.Games.Dreaming
                 // Ease-in-out over _panmax seconds. t is rescaled so that t = 1 falls at the
                 // midpoint. The first half is quadratic ease-in to start + c/2, and the second
                 // half eases out to start + c. For example, with _panmax 2.5, t reaches 1 at 1.25
-                // s and the sweep ends at 2.5 s.
-                float t = Time.time - _startPanTime;
+                // s and the sweep ends at 2.5 s, where t is held so a long frame still lands on c.
+                float t = Mathf.Min(Time.time - _startPanTime, _panmax);
                 float b = 0;
                 float c = _panxend - _panxstart;
                 t /= _panmax/2;
@@ -366,9 +366,8 @@ namespace ValnoNor.Games.Dreaming
 
                 _background.transform.position = new Vector3(b, _background.transform.position.y, _background.transform.position.z);
 
-                // A leg counts as finished once b comes within one world unit of its target. After
-                // the end time, b keeps moving past c, so only this proximity test reverses or
-                // stops the pan.
+                // A leg counts as finished once b comes within one world unit of its target, which
+                // it reaches at the end time at the latest.
                 if(Mathf.Abs(b - _panxend) < 1) {
                     _pandir *= -1;
                     _pancount++;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using ValnoNor.Data;
 using ValnoNor.Stickers;
 using ValnoNor.Scenes;
@@ -959,12 +960,12 @@ public class DreamingGame : SB_GameScene {
 		for(int i = 1; i<items.Length;i++){
 			string[] itemAttr = items[i].Split(new Char[] {','});
 			int objectId = int.Parse(itemAttr[0]);
-			float xpos = float.Parse(itemAttr[1]);
-			float ypos = float.Parse(itemAttr[2]);
-			float zpos = float.Parse(itemAttr[3]);
-			float xrot = float.Parse(itemAttr[4]);
-			float yrot = float.Parse(itemAttr[5]);
-			float zrot = float.Parse(itemAttr[6]);
+			float xpos = float.Parse(itemAttr[1], CultureInfo.InvariantCulture);
+			float ypos = float.Parse(itemAttr[2], CultureInfo.InvariantCulture);
+			float zpos = float.Parse(itemAttr[3], CultureInfo.InvariantCulture);
+			float xrot = float.Parse(itemAttr[4], CultureInfo.InvariantCulture);
+			float yrot = float.Parse(itemAttr[5], CultureInfo.InvariantCulture);
+			float zrot = float.Parse(itemAttr[6], CultureInfo.InvariantCulture);
 			GameObject g = CreateObject(objectId, new Vector3(xpos,ypos,100));
 			PlaceItem(new Vector3(xpos,ypos,zpos), g, true);
 			// Each restored sticker pushes the first idle prompt back to 2 seconds.

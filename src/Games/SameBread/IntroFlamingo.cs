@@ -89,7 +89,7 @@ namespace ValnoNor.Games.SameBread
             _spriteAnimator.Play(_animMenu);
             _eye.SetActive(false);
             _menueye.SetActive(true);
-            SetState("IDLE");
+            SetState(STATE_IDLE);
         }
 
         public override void SetState(string state)

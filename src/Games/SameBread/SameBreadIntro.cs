@@ -40,9 +40,9 @@ namespace ValnoNor.Games.SameBread
 			base.Start();
 			
 			// The multi-player button is looked up after base.Start so the base scene is set up
-			// before it is enabled.
+			// first. It stays off until the intro is complete.
 			_multiBtn = transform.Find("LevelSelect/MultiBtn").gameObject.GetComponent<SB_Button>();
-			_multiBtn.isActive = true;
+			_multiBtn.isActive = false;
 		}
 
 		/// <summary>

@@ -687,20 +687,20 @@ namespace ValnoNor.Games.TeethClean
 						PlayCompleteVO();
 					}
 				}
-			}
 			
-			//case 50288
-			if(_mouseDown)
-			{
-				ResetIdle();
-			}
+				//case 50288
+				if(_mouseDown)
+				{
+					ResetIdle();
+				}
 				
-			_idleCount2 -= Time.deltaTime;
-			if (_idleCount2 <= 0)
-			{
-				_idleCount2 = _maxIdle2;
+				_idleCount2 -= Time.deltaTime;
+				if (_idleCount2 <= 0)
+				{
+					_idleCount2 = _maxIdle2;
 				
-				PlayIdleVO();
+					PlayIdleVO();
+				}
 			}
 			
 		}
