@@ -121,7 +121,7 @@ namespace ValnoNor.Base
 		protected void ShowPausePopup()
 		{
 			_userPausedGame = true;
-			ShowPopup(3);
+			ShowPopup(SB_PopupType.PAUSE);
 			if (_state != STATE_PAUSED) _stateBeforePause = _state;
 			SetState(STATE_PAUSED);
 		}

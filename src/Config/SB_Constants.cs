@@ -9,6 +9,6 @@ namespace ValnoNor.Config
 		public const string GAME_ID = "gameId";
 		public const string SKILL_LEVEL = "skillLevel";
 		public const string OUTRO = "Outro";
-		public const int POPUP_GAME_HELP = 4;
+		public const int POPUP_GAME_HELP = ValnoNor.Popups.SB_PopupType.GAME_HELP;
 	}
 }

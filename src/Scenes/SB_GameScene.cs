@@ -219,18 +219,18 @@ namespace ValnoNor.Scenes
                 {
                     case "ui_menu_btn":
                         LogButtonEvent("menu");
-                        ShowPopup(6);
+                        ShowPopup(SB_PopupType.CONFIRM_QUIT);
                         break;
                         
                     case "ui_pause_btn":
                         LogButtonEvent("pause");
                         _userPausedGame = true;
-                        ShowPopup(3);
+                        ShowPopup(SB_PopupType.PAUSE);
                         break;
 
                     case "ui_parents_area_btn":
                         LogButtonEvent("parents");
-                        ShowPopup(0);
+                        ShowPopup(SB_PopupType.PARENTS_GATE);
                     break;
 
                     case "btn_skip":
@@ -403,7 +403,7 @@ namespace ValnoNor.Scenes
 
            switch (eventType) {
            case "optionOk":
-               if(type == 6){
+               if(type == SB_PopupType.CONFIRM_QUIT){
                    SB_Analytics.instance.SceneEvent("ExitBtn");
                    QuitGame();
                }
@@ -411,11 +411,11 @@ namespace ValnoNor.Scenes
 
            case "optionClose":
 
-               if(type == 0 || type == 4){
+               if(type == SB_PopupType.PARENTS_GATE || type == SB_PopupType.GAME_HELP){
                    if(_userPausedGame){
-                       ShowPopup(3);
+                       ShowPopup(SB_PopupType.PAUSE);
                    }
-               } else if(type == 3){
+               } else if(type == SB_PopupType.PAUSE){
                    _userPausedGame = false;
                }
                log("A popup was closed.. _userPausedGame: " + _userPausedGame);
@@ -423,12 +423,12 @@ namespace ValnoNor.Scenes
 
             case "optionParentsArea":
                 SB_Analytics.instance.SceneEvent("PauseScreen","ParentBtn");
-                ShowPopup(0);
+                ShowPopup(SB_PopupType.PARENTS_GATE);
                 break;
 
             case "optionHowToPlay":
                 SB_Analytics.instance.SceneEvent("HelpBtn");
-                ShowPopup(4, _gameHelpPopupVO);
+                ShowPopup(SB_PopupType.GAME_HELP, _gameHelpPopupVO);
                 break;
 
             case "optionMenu":

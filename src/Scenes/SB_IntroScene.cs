@@ -3,6 +3,7 @@ using ValnoNor.Controls;
 using ValnoNor.History;
 using ValnoNor.Base;
 using ValnoNor.Sound;
+using ValnoNor.Popups;
 
 namespace ValnoNor.Scenes
 {
@@ -48,7 +49,7 @@ namespace ValnoNor.Scenes
 					NextScene();
 					break;
 				case "ui_parents_area_btn":
-					ShowPopup(0);
+					ShowPopup(SB_PopupType.PARENTS_GATE);
 					break;
 				}
 			}

@@ -7,6 +7,7 @@ using ValnoNor.Base;
 using ValnoNor.Games.Common.VO;
 using ValnoNor.Sound;
 using ValnoNor.User;
+using ValnoNor.Popups;
 
 namespace ValnoNor.Scenes{
 	/// <summary>
@@ -141,7 +142,7 @@ namespace ValnoNor.Scenes{
 					PlayOutroAndLoad("ProfileSelection", "Outro", null);
 					break;
 				case "ui_parents_area_btn":
-					ShowPopup(0);
+					ShowPopup(SB_PopupType.PARENTS_GATE);
 					break;
 				}
 			}

@@ -11,6 +11,7 @@ using ValnoNor.Utils;
 using ValnoNor.Cam;
 using ValnoNor.Sound;
 using ValnoNor.UI;
+using ValnoNor.Popups;
 
 namespace ValnoNor.Scenes
 {
@@ -337,7 +338,7 @@ namespace ValnoNor.Scenes
               	switch(btn.name)
                 {
                     case "ui_parents_area_btn":
-                        ShowPopup(0);
+                        ShowPopup(SB_PopupType.PARENTS_GATE);
                         break;
 
                     case "ok_btn":
@@ -375,7 +376,7 @@ namespace ValnoNor.Scenes
                         _carousel.Disable();
                         // Popup 7 is the camera popup; its "photoSaved" event is only accepted
                         // while it is the current popup.
-                        ShowPopup(7);
+                        ShowPopup(SB_PopupType.CAMERA);
                         break;
                 }
 			}
@@ -405,13 +406,13 @@ namespace ValnoNor.Scenes
 
                 case "gatingSuccess":
                     // Popup 0 is the parental gate in front of the parents area.
-                    if (popupType == 0)
+                    if (popupType == SB_PopupType.PARENTS_GATE)
                     {
                         LoadScene("ParentsArea", null, true);
                     }
                     break;
                 case "photoSaved":
-                    if (popupType == 7)
+                    if (popupType == SB_PopupType.CAMERA)
                     {
                        HandleCustomAvatarSelected();
                     }

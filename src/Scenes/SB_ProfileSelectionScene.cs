@@ -11,6 +11,7 @@ using UnityEngine.UI;
 using ValnoNor.User;
 using ValnoNor.Utils;
 using ValnoNor.Sound;
+using ValnoNor.Popups;
 
 namespace ValnoNor.Scenes
 {
@@ -126,7 +127,7 @@ namespace ValnoNor.Scenes
               	switch(btn.name)
                 {
                     case "ui_parents_area_btn":
-                        ShowPopup(0);
+                        ShowPopup(SB_PopupType.PARENTS_GATE);
                     break;
 
                     case "btn_profile1":
@@ -186,7 +187,7 @@ namespace ValnoNor.Scenes
             // The profile to delete is kept as CurrentProfile until the popups finish; cancel or
             // close clears it.
             SB_UserProfileManager.instance.CurrentProfile = SB_UserProfileManager.instance.GetProfileVO(profileId);
-            ShowPopup(1);
+            ShowPopup(SB_PopupType.PARENTS_GATE_DELETE);
         }
         
         protected override void HandleOnPopupEvent(SB_BasePopup popup, string eventType)
@@ -198,12 +199,12 @@ namespace ValnoNor.Scenes
             switch (eventType)
             {
                 case "gatingSuccess":
-                    if (popupType == 0) {
+                    if (popupType == SB_PopupType.PARENTS_GATE) {
                         LoadScene("ParentsArea", null, true);
-                    } else if (popupType == 1) {
+                    } else if (popupType == SB_PopupType.PARENTS_GATE_DELETE) {
                         // After the parental gate passes on popup 1, popup 2 asks to confirm the
                         // delete.
-                        ShowPopup(2);
+                        ShowPopup(SB_PopupType.CONFIRM_DELETE);
                     }
                     break;
                     

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using ValnoNor.Base;
 using ValnoNor.Controls;
+using ValnoNor.Popups;
 
 namespace ValnoNor.Scenes
 {
@@ -27,7 +28,7 @@ namespace ValnoNor.Scenes
 				PlayOutroAndLoad("ProfileSelection", "Outro", null);
 				break;
 			case "ui_parents_area_btn":
-				ShowPopup(0);
+				ShowPopup(SB_PopupType.PARENTS_GATE);
 				break;
 			}
 		}

@@ -6,6 +6,7 @@ using ValnoNor.Games.Common.Sprites;
 using ValnoNor.Scenes;
 using ValnoNor.Sound;
 using UnityEngine;
+using ValnoNor.Popups;
 
 namespace ValnoNor.Games.DanceMat
 {
@@ -94,8 +95,8 @@ namespace ValnoNor.Games.DanceMat
 				_maxLights = 3;
 			}
 
-			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", (1).ToString());
-			_gameHelpPopupVO = new ValnoNor.Popups.SB_PopupVO(4, GameConfig.HELP_POPUP_RESOURCE_NAME, string.Empty, string.Empty);
+			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", GameConfig.GAME_ID.ToString());
+			_gameHelpPopupVO = new SB_PopupVO(SB_PopupType.GAME_HELP, GameConfig.HELP_POPUP_RESOURCE_NAME, string.Empty, string.Empty);
 
 			// Extents are scaled back to the default zoom so sizes match the unzoomed layout.
 			_screenWidth = ZoomPoint(tk2dCamera.Instance.ScreenExtents.size.x);

@@ -16,10 +16,10 @@ namespace ValnoNor.Games.DanceMat
 
 		void Start()
 		{
-			_gameId = 1;
-			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", (1).ToString());
+			_gameId = GameConfig.GAME_ID;
+			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", GameConfig.GAME_ID.ToString());
 
-			_gameHelpPopupVO = new SB_PopupVO(4, GameConfig.HELP_POPUP_RESOURCE_NAME, string.Empty, string.Empty);
+			_gameHelpPopupVO = new SB_PopupVO(SB_PopupType.GAME_HELP, GameConfig.HELP_POPUP_RESOURCE_NAME, string.Empty, string.Empty);
 
 			SB_SoundManager.instance.PlayNewMusic("Audio/Music/Games/DanceMat/DanceMatMusic", 0.7f);
 			

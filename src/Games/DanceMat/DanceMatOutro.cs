@@ -1,6 +1,7 @@
 using ValnoNor.Scenes;
 using ValnoNor.Sound;
 using UnityEngine;
+using ValnoNor.Popups;
 
 namespace ValnoNor.Games.DanceMat
 {
@@ -11,9 +12,9 @@ namespace ValnoNor.Games.DanceMat
 	{
 		void Start()
 		{
-			_gameId = 1;
-			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", (1).ToString());
-			_gameHelpPopupVO = new ValnoNor.Popups.SB_PopupVO(4, GameConfig.HELP_POPUP_RESOURCE_NAME, string.Empty, string.Empty);
+			_gameId = GameConfig.GAME_ID;
+			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", GameConfig.GAME_ID.ToString());
+			_gameHelpPopupVO = new SB_PopupVO(SB_PopupType.GAME_HELP, GameConfig.HELP_POPUP_RESOURCE_NAME, string.Empty, string.Empty);
 			
 			base.Start();
 			SB_SoundManager.instance.PlayVoice("Localised/VO/Narrator/vo_dance_over_moves", 1f);

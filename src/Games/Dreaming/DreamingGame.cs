@@ -112,9 +112,9 @@ public class DreamingGame : SB_GameScene {
 			if(SCENE_CONFIG_OBJECT.GetValue("gameId") != null) _gameId = (int)SCENE_CONFIG_OBJECT.GetValue("gameId");
 		}
 		// The game node is looked up by a fixed id rather than by _gameId.
-		_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game","id",(5).ToString());
+		_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game","id",GameConfig.GAME_ID.ToString());
 
-		_gameHelpPopupVO = new SB_PopupVO(4,"Games/Dreaming/Dreaming_GameHelp_Prefab");
+		_gameHelpPopupVO = new SB_PopupVO(SB_PopupType.GAME_HELP,GameConfig.HELP_POPUP_RESOURCE_NAME);
 		
 		// Width is converted by the zoom ratio so it is in the same units as the sprite bounds
 		// used below. Height is left unconverted.

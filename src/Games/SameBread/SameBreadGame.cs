@@ -120,8 +120,8 @@ namespace ValnoNor.Games.SameBread
 			// prompt.
 			_idleNum2 = UnityEngine.Random.Range(0, _idles);
 			
-			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", 0.ToString());
-			_gameHelpPopupVO = new SB_PopupVO(SB_PopupType.GAME_HELP, "Games/SameBread/SameBread_GameHelp_Prefab"
+			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", GameConfig.GAME_ID.ToString());
+			_gameHelpPopupVO = new SB_PopupVO(SB_PopupType.GAME_HELP, GameConfig.HELP_POPUP_RESOURCE_NAME
 			                                  , string.Empty, string.Empty);
 
 			_screenWidth 	= ZoomPoint(tk2dCamera.Instance.ScreenExtents.size.x);

@@ -28,10 +28,10 @@ namespace ValnoNor.Games.SameBread
 		}
 		
 		private void Start() {
-			_gameId  = 0;
+			_gameId  = GameConfig.GAME_ID;
 			// Looks up the config node whose id attribute is "0", matching _gameId above.
-			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game","id",0.ToString());
-			_gameHelpPopupVO = new SB_PopupVO(4, "Games/SameBread/SameBread_GameHelp_Prefab", string.Empty, string.Empty);
+			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game","id",GameConfig.GAME_ID.ToString());
+			_gameHelpPopupVO = new SB_PopupVO(SB_PopupType.GAME_HELP, GameConfig.HELP_POPUP_RESOURCE_NAME, string.Empty, string.Empty);
 			
 			SB_SoundManager.instance.PlayNewMusic("Audio/Music/Games/SameBread/SameBreadMusic",0.7f);
 			

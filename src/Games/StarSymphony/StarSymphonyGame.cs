@@ -62,7 +62,7 @@ namespace ValnoNor.Games.StarSymphony
 			}
 			
 			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game","id",GameConfig.GAME_ID.ToString());
-			_gameHelpPopupVO = new SB_PopupVO(4, GameConfig.HELP_POPUP_RESOURCE_NAME, string.Empty, string.Empty);
+			_gameHelpPopupVO = new SB_PopupVO(SB_PopupType.GAME_HELP, GameConfig.HELP_POPUP_RESOURCE_NAME, string.Empty, string.Empty);
 			
 			// Screen size is scaled back to the default zoom so the values do not depend on the
 			// current zoom.

@@ -17,11 +17,11 @@ namespace ValnoNor.Games.StarSymphony{
 
 		private void Start (){
 
-			_gameId = 3;
+			_gameId = GameConfig.GAME_ID;
 			
-			_gameXML = SB_Globals.CONFIG_XML.GetNode( "config/games/game", "id", 3.ToString() );
+			_gameXML = SB_Globals.CONFIG_XML.GetNode( "config/games/game", "id", GameConfig.GAME_ID.ToString() );
 			
-			_gameHelpPopupVO = new Popups.SB_PopupVO( 4, "Games/StarSymphony/StarSymphony_GameHelp_Prefab", string.Empty, string.Empty ); 
+			_gameHelpPopupVO = new Popups.SB_PopupVO( Popups.SB_PopupType.GAME_HELP, GameConfig.HELP_POPUP_RESOURCE_NAME, string.Empty, string.Empty ); 
 
 			SB_SoundManager.instance.PlayNewMusic("Audio/Music/Games/StarGazing/StarGazingMusic", 0.6f);
 

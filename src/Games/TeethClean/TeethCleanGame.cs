@@ -104,8 +104,8 @@ namespace ValnoNor.Games.TeethClean
 				}
 			}
 
-			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", 4.ToString());
-			_gameHelpPopupVO = new SB_PopupVO(4, "Games/TeethClean/TeethClean_GameHelp_Prefab");
+			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", GameConfig.GAME_ID.ToString());
+			_gameHelpPopupVO = new SB_PopupVO(SB_PopupType.GAME_HELP, GameConfig.HELP_POPUP_RESOURCE_NAME);
 			// Screen size is scaled by defaultZoom / ZoomFactor, so at twice the default zoom a
 			// 1024-wide extent becomes 512.
 			_screenWidth = ZoomPoint(tk2dCamera.Instance.ScreenExtents.size.x);

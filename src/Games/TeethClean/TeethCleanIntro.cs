@@ -19,9 +19,9 @@ namespace ValnoNor.Games.TeethClean
 		{
 			// Game id 4 must match the id used in TeethCleanGame for the config node and the help
 			// popup.
-			_gameId = 4;
-			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", 4.ToString());	
-			_gameHelpPopupVO = new SB_PopupVO(4, "Games/TeethClean/TeethClean_GameHelp_Prefab");
+			_gameId = GameConfig.GAME_ID;
+			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", GameConfig.GAME_ID.ToString());	
+			_gameHelpPopupVO = new SB_PopupVO(SB_PopupType.GAME_HELP, GameConfig.HELP_POPUP_RESOURCE_NAME);
 			SB_SoundManager.instance.PlayNewMusic("Audio/Music/Games/TeethClean/TeethCleanMusic", 0.7f);
 			base.Start();
 		}

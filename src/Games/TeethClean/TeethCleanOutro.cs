@@ -19,9 +19,9 @@ namespace ValnoNor.Games.TeethClean
 
 		private void Start()
 		{
-			this._gameId = 4;
-			this._gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", (4).ToString());
-            this._gameHelpPopupVO = new SB_PopupVO(4, "Games/TeethClean/TeethClean_GameHelp_Prefab", string.Empty, string.Empty);
+			this._gameId = GameConfig.GAME_ID;
+			this._gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", GameConfig.GAME_ID.ToString());
+            this._gameHelpPopupVO = new SB_PopupVO(SB_PopupType.GAME_HELP, GameConfig.HELP_POPUP_RESOURCE_NAME, string.Empty, string.Empty);
 			base.Start();
 		}
 

@@ -117,8 +117,8 @@ namespace ValnoNor.Games.ToyTidy
                 }
             }
 
-            _gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", 2.ToString());
-            _gameHelpPopupVO = new SB_PopupVO(4, "Games/ToyTidy/ToyTidy_GameHelp_Prefab", string.Empty, string.Empty);
+            _gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", GameConfig.GAME_ID.ToString());
+            _gameHelpPopupVO = new SB_PopupVO(SB_PopupType.GAME_HELP, GameConfig.HELP_POPUP_RESOURCE_NAME, string.Empty, string.Empty);
 
             if (Screen.width < 980)
             {

@@ -14,9 +14,9 @@ namespace ValnoNor.Games.ToyTidy{
 
 		protected void Start(){
 			
-			_gameId = 2;
-			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", (2).ToString());
-			_gameHelpPopupVO = new SB_PopupVO(4, "Games/ToyTidy/ToyTidy_GameHelp_Prefab", string.Empty, string.Empty);
+			_gameId = GameConfig.GAME_ID;
+			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", GameConfig.GAME_ID.ToString());
+			_gameHelpPopupVO = new SB_PopupVO(SB_PopupType.GAME_HELP, GameConfig.HELP_POPUP_RESOURCE_NAME, string.Empty, string.Empty);
 			
 			SB_SoundManager.instance.PlayNewMusic("Audio/Music/Games/ToyTidy/ToyTidyMusic", 0.7f);
 			

@@ -17,9 +17,9 @@ namespace ValnoNor.Games.ToyTidy
 			SB_SoundManager.instance.ClearVOQueue();
 			SB_SoundManager.instance.StopAllVO();
 			
-			_gameId = 2;
-			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", (2).ToString());
-			_gameHelpPopupVO = new SB_PopupVO(4, "Games/ToyTidy/ToyTidy_GameHelp_Prefab", string.Empty, string.Empty);
+			_gameId = GameConfig.GAME_ID;
+			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", GameConfig.GAME_ID.ToString());
+			_gameHelpPopupVO = new SB_PopupVO(SB_PopupType.GAME_HELP, GameConfig.HELP_POPUP_RESOURCE_NAME, string.Empty, string.Empty);
 			
 			base.Start();
 		}
