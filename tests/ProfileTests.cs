@@ -47,7 +47,7 @@ public class ProfileTests : PlayTest
 		Wait(1);
 		Assert.Equal("ProfileNaming", Scene);
 		Assert.Equal("", Profiles.CurrentProfile.name);
-		Assert.Equal(0, Profiles.NumberOfActiveProfiles(3));
+		Assert.Equal(0, Profiles.NumberOfActiveProfiles(SB_UserProfileManager.MAX_PROFILES));
 
 		Input.Type("Bo");
 		Host.Frames(2);
@@ -70,7 +70,7 @@ public class ProfileTests : PlayTest
 		Assert.Equal("Bo", Slot(2, "name").GetComponent<Text>().text);
 		Assert.Equal("profile_5", Slot(2, "pic").GetComponent<tk2dSprite>().CurrentSprite.name);
 		Assert.Equal("profile_5", Profiles.GetProfileVO(2).avatarId);
-		Assert.Equal(1, Profiles.NumberOfActiveProfiles(3));
+		Assert.Equal(1, Profiles.NumberOfActiveProfiles(SB_UserProfileManager.MAX_PROFILES));
 
 		// A second run finds the profile.
 		Restart("ProfileSelection");
@@ -133,7 +133,7 @@ public class ProfileTests : PlayTest
 		Wait(1);
 		Tap("cancel_btn");
 		Wait(1);
-		Assert.Equal(2, Profiles.NumberOfActiveProfiles(3));
+		Assert.Equal(2, Profiles.NumberOfActiveProfiles(SB_UserProfileManager.MAX_PROFILES));
 
 		Tap("btn_profile1_delete");
 		Wait(0.6f);
@@ -147,7 +147,7 @@ public class ProfileTests : PlayTest
 		Assert.NotNull(Slot(1, "EmptyIcon"));
 		Assert.Null(Slot(1, "custom_pic"));
 		Assert.False(File.Exists(SB_CameraImage.ImagePath("custom1")));
-		Assert.Equal(1, Profiles.NumberOfActiveProfiles(3));
+		Assert.Equal(1, Profiles.NumberOfActiveProfiles(SB_UserProfileManager.MAX_PROFILES));
 		Assert.Equal("Bo", Profiles.GetProfileVO(2).name);
 		Assert.Equal("Bo", Slot(2, "name").GetComponent<Text>().text);
 	}
@@ -158,13 +158,13 @@ public class ProfileTests : PlayTest
 		Save(1, "Ann");
 		Save(2, "Bo");
 		Save(3, "");
-		Assert.Equal(2, Profiles.NumberOfActiveProfiles(3));
+		Assert.Equal(2, Profiles.NumberOfActiveProfiles(SB_UserProfileManager.MAX_PROFILES));
 		Boot("ProfileSelection");
 		Wait(11.5f);
 		Assert.True(Printed("vo_profile_createnew"));
 
 		Save(3, "Cy");
-		Assert.Equal(3, Profiles.NumberOfActiveProfiles(3));
+		Assert.Equal(3, Profiles.NumberOfActiveProfiles(SB_UserProfileManager.MAX_PROFILES));
 		Wait(10);
 		Assert.True(Printed("vo_profile_tapyourpicture"));
 	}

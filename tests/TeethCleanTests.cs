@@ -11,7 +11,7 @@ public class TeethCleanTests : PlayTest
 {
 	static void Until(Func<bool> done, float most)
 	{
-		for (float t = 0; t < most && !done(); t += 1 / 30f) Host.Frame();
+		for (float t = 0; t < most && !done(); t += Host.FrameSeconds) Host.Frame();
 	}
 
 	static Crumb[] Stuck()

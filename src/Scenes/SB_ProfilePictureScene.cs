@@ -68,7 +68,7 @@ namespace ValnoNor.Scenes
         /// Starts at PSTATE_CAROUSELON, so Update slides the carousel up from the first frame until
         /// it reaches its resting height.
         /// </summary>
-        private int _pageState = 0;
+        private int _pageState = PSTATE_CAROUSELON;
         
         /// <summary>
         /// Starts at zero, so the first idle prompt plays on the first ready frame and later ones

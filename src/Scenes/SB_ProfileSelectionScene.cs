@@ -44,7 +44,7 @@ namespace ValnoNor.Scenes
         public void PlayIdle() {
             
             // The prompt depends on how many of the three slots are used: none, all, or some.
-            int numProfilesActive = SB_UserProfileManager.instance.NumberOfActiveProfiles(3);
+            int numProfilesActive = SB_UserProfileManager.instance.NumberOfActiveProfiles(SB_UserProfileManager.MAX_PROFILES);
             
             _idleNum++;
             if (_idleNum > 2) {
@@ -54,7 +54,7 @@ namespace ValnoNor.Scenes
             if (numProfilesActive == 0)
             {
                 SB_SoundManager.instance.PlayVoiceIfNotPlaying("Localised/VO/Narrator/vo_profile_tapempty", 1.0f);
-            } else if (numProfilesActive == 3)
+            } else if (numProfilesActive == SB_UserProfileManager.MAX_PROFILES)
             {
                 SB_SoundManager.instance.PlayVoiceIfNotPlaying("Localised/VO/Narrator/vo_profile_tapyourpicture", 1.0f);
             } else
@@ -87,7 +87,7 @@ namespace ValnoNor.Scenes
             HideProfile(2);
             HideProfile(3);
             
-            int numProfilesActive = SB_UserProfileManager.instance.NumberOfActiveProfiles(3);
+            int numProfilesActive = SB_UserProfileManager.instance.NumberOfActiveProfiles(SB_UserProfileManager.MAX_PROFILES);
             
             if (numProfilesActive == 0)
             {

@@ -488,7 +488,7 @@ public class DreamingGame : SB_GameScene {
 		dobj.objectType = data.type;
 		// Forcing type 2 in floating scenes means GetObjectScale is never used there. With both
 		// region bounds at zero, its interpolation would divide by zero.
-		if(_floatingScene) dobj.objectType = 2;
+		if(_floatingScene) dobj.objectType = DreamObject.TYPE_FLYING;
 		return obj;
 	}
 	
@@ -671,7 +671,7 @@ public class DreamingGame : SB_GameScene {
 				DreamObject dreamObj = _dragItem.transform.Find("Sticker").gameObject.GetComponent<DreamObject>();
 				// Ground stickers (type 0) are clamped so they can't be lifted above ground level
 				// minus their scaled height.
-				if(dreamObj.objectType == 0){
+				if(dreamObj.objectType == DreamObject.TYPE_GROUND){
 					if(mousePos.y > _groundLevel-dreamObj.GetHeight()*_dragItem.transform.localScale.y){
 						mousePos = new Vector3(mousePos.x, _groundLevel-dreamObj.GetHeight()*_dragItem.transform.localScale.y, mousePos.z);
 						PositionItem(mousePos,_dragItem);
@@ -902,7 +902,7 @@ public class DreamingGame : SB_GameScene {
 			GameObject item = _background.GetItemAt(i);
 			DreamObject dreamObj = item.transform.Find("Sticker").gameObject.GetComponent<DreamObject>();
 			
-			if(dreamObj.objectType == 2){
+			if(dreamObj.objectType == DreamObject.TYPE_FLYING){
 				// Floaters get z values just below 4 in list order: item 0 at 4, item 1 at 3.99,
 				// and so on. This gives each a distinct draw order ahead of ground stickers at z
 				// 10.
@@ -929,13 +929,13 @@ public class DreamingGame : SB_GameScene {
 		if(_carousel.IsInCarousel(mousepos) && !firsttime){
 			zpos = 5;
 			scale = _maxScale;
-		} else if(dreamObj.objectType== 1){
+		} else if(dreamObj.objectType== DreamObject.TYPE_STANDING){
 			zpos = 5 + ypercent*1;
 			scale=GetObjectScale(ypercent);
-		} else if(dreamObj.objectType== 2){
+		} else if(dreamObj.objectType== DreamObject.TYPE_FLYING){
 			zpos = 1;
 			scale = _maxScale;
-		} else if(dreamObj.objectType== 0){
+		} else if(dreamObj.objectType== DreamObject.TYPE_GROUND){
 			zpos =10;
 			scale=GetObjectScale(ypercent);
 		}

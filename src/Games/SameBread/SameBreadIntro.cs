@@ -181,7 +181,7 @@ namespace ValnoNor.Games.SameBread
 			SB_SoundManager.instance.ClearVOQueue();
 			
 			// State 4 marks the scene as loading.
-			_introState = 4;//load scene
+			_introState = INTRO_OUTRO;//load scene
 			
 			SB_SoundManager.instance.ClearVOQueue();
 			

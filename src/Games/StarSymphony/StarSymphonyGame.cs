@@ -22,7 +22,7 @@ namespace ValnoNor.Games.StarSymphony
 	{
 		private const int GSTATE_INTRO = 0;
 		private const int GSTATE_PLAYING = 1;
-		private int _gameState = 0;
+		private int _gameState = GSTATE_INTRO;
 
 		private float _screenWidth;
 		private float _screenHeight;

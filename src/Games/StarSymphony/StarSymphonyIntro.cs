@@ -59,7 +59,7 @@ namespace ValnoNor.Games.StarSymphony
 			// Records the game start, since finishing the intro goes straight into play.
 			SB_Analytics.instance.GameEvent(SB_AnalyticEventList.GAMEIDS[_gameId],"GameStart");
 
-			_introState = 4;
+			_introState = INTRO_OUTRO;
 			
 			SB_SoundManager.instance.ClearVOQueue();
 			

@@ -141,7 +141,7 @@ namespace ValnoNor.Games.StarSymphony{
 
 		protected override void LoadNextScene (){
 			
-			_sceneState = 4;
+			_sceneState = SCENE_OUTRO;
 			
 			// Clearing the queue before stopping keeps a queued line from starting once the
 			// current one stops.
@@ -155,15 +155,15 @@ namespace ValnoNor.Games.StarSymphony{
 			
 			newObj.SetKeyValue( "selection", _menuChoice );
 			
-			// Choice 2 goes home, 0 replays this game, 1 opens the intro of the next entry in
+			// Menu goes home, replay replays this game, next opens the intro of the next entry in
 			// GAME_ORDER.
-			if(_menuChoice == 2)
+			if(_menuChoice == BTN_MENU)
 				PlayOutroAndLoad( "MainMenu", "Outro", null );
 			
-			else if(_menuChoice == 0)
+			else if(_menuChoice == BTN_REPLAY)
 				PlayOutroAndLoad( SB_Globals.GAME_ORDER[_gameId] + "Game", "Outro", newObj);
 			
-			else if(_menuChoice == 1)
+			else if(_menuChoice == BTN_NEXT)
 				PlayOutroAndLoad( SB_Globals.GAME_ORDER[_gameId+1] + "Intro", "Outro", newObj);
 			
 		}

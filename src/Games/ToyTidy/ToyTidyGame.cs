@@ -784,7 +784,7 @@ namespace ValnoNor.Games.ToyTidy
         private void CreateLayout()
         {
             ArrayList toys = new ArrayList();
-            for (int i=1; i<=19; i++)
+            for (int i=1; i<=MAXTOYS; i++)
             {
                 toys.Add(i);
             }
