@@ -17,10 +17,10 @@ namespace ValnoNor.Utils
         /// </summary>
         public static string GetNodeValueFromConfigXML(string nodePath, string attributeId, string attributeName = "id")
         {
-            string _output = "x";
+            string notFound = "x";
             if (SB_Globals.CONFIG_XML == null)
             {
-                return _output;
+                return notFound;
             }
             // For example, "config/links/link" and "parents_promo_webview" give
             // config/links/link[@id='parents_promo_webview'].
@@ -29,7 +29,7 @@ namespace ValnoNor.Utils
             {
                 return node.InnerText;
             }
-            return _output;
+            return notFound;
         }
 
         /// <summary>
@@ -71,9 +71,9 @@ namespace ValnoNor.Utils
 
         public static float GetDistance(Vector2 vec1, Vector2 vec2)
         {
-            float num = vec1.x - vec2.x;
-            float num2 = vec1.y - vec2.y;
-            return Mathf.Sqrt(num * num + num2 * num2);
+            float dx = vec1.x - vec2.x;
+            float dy = vec1.y - vec2.y;
+            return Mathf.Sqrt(dx * dx + dy * dy);
         }
 
         /// <summary>
@@ -81,19 +81,19 @@ namespace ValnoNor.Utils
         /// </summary>
         public static float GetAngle(Vector2 start, Vector2 end)
         {
-            float num = end.x - start.x;
-            float num2 = end.y - start.y;
-            return (float)(System.Math.Atan2((double)num2, (double)num) * 180.0 / 3.1415926535897931);
+            float dx = end.x - start.x;
+            float dy = end.y - start.y;
+            return (float)(System.Math.Atan2(dy, dx) * 180.0 / System.Math.PI);
         }
 
         /// <summary>
         /// Same Atan2 as GetAngle without conversion, so the result is in radians (-π..π).
         /// </summary>
-        public static float GetDegrees(Vector2 start, Vector2 end)
+        public static float GetRadians(Vector2 start, Vector2 end)
         {
-            float num = end.x - start.x;
-            float num2 = end.y - start.y;
-            return (float)System.Math.Atan2((double)num2, (double)num);
+            float dx = end.x - start.x;
+            float dy = end.y - start.y;
+            return (float)System.Math.Atan2(dy, dx);
         }
 
         /// <summary>
@@ -101,8 +101,8 @@ namespace ValnoNor.Utils
         /// </summary>
         public static Vector3 GetXY(float speed, float angle)
         {
-            float x = (float)(speed * System.Math.Cos((double)angle * System.Math.PI / 180.0));
-            float y = (float)(speed * System.Math.Sin((double)angle * System.Math.PI / 180.0));
+            float x = (float)(speed * System.Math.Cos(angle * System.Math.PI / 180.0));
+            float y = (float)(speed * System.Math.Sin(angle * System.Math.PI / 180.0));
             return new Vector3(x, y, 0f);
         }
 
@@ -112,19 +112,19 @@ namespace ValnoNor.Utils
         /// </summary>
         public static Vector2 Resize(Vector2 originalSize, Vector2 newSize)
         {
-            Vector2 vector = new Vector2(1f, 1f);
-            float x = originalSize.x;
-            float y = originalSize.y;
-            float x2 = newSize.x;
-            float y2 = newSize.y;
-            float num = y2 / x2;
-            if (x > y / num)
+            Vector2 scale = new Vector2(1f, 1f);
+            float width = originalSize.x;
+            float height = originalSize.y;
+            float newWidth = newSize.x;
+            float newHeight = newSize.y;
+            float newAspect = newHeight / newWidth;
+            if (width > height / newAspect)
             {
-                vector.x = (vector.y = x2 / x);
-                return vector;
+                scale.x = (scale.y = newWidth / width);
+                return scale;
             }
-            vector.x = (vector.y = y2 / y);
-            return vector;
+            scale.x = (scale.y = newHeight / height);
+            return scale;
         }
 
         /// <summary>
@@ -133,18 +133,18 @@ namespace ValnoNor.Utils
         /// </summary>
         public static byte[] StringToByteArray(string str)
         {
-            byte[] array = new byte[str.Length * 2];
-            System.Buffer.BlockCopy(str.ToCharArray(), 0, array, 0, array.Length);
-            return array;
+            byte[] bytes = new byte[str.Length * 2];
+            System.Buffer.BlockCopy(str.ToCharArray(), 0, bytes, 0, bytes.Length);
+            return bytes;
         }
 
         public static string ByteArrayToString(byte[] bytes)
         {
             // bytes.Length must be even. Otherwise BlockCopy copies more bytes than the char array
             // holds and throws.
-            char[] array = new char[bytes.Length / 2];
-            System.Buffer.BlockCopy(bytes, 0, array, 0, bytes.Length);
-            return new string(array);
+            char[] chars = new char[bytes.Length / 2];
+            System.Buffer.BlockCopy(bytes, 0, chars, 0, bytes.Length);
+            return new string(chars);
         }
 
         /// <summary>
@@ -197,12 +197,12 @@ namespace ValnoNor.Utils
             string result = url;
             if (SystemInfo.deviceModel.ToLower().IndexOf("amazon") == -1)
             {
-                string text = "amzn://apps/android?";
-                int num = url.ToLower().IndexOf(text);
-                if (num > -1)
+                string prefix = "amzn://apps/android?";
+                int index = url.ToLower().IndexOf(prefix);
+                if (index > -1)
                 {
-                    string text2 = url.Substring(text.Length);
-                    result = "http://www.amazon.com/gp/mas/dl/android?" + text2;
+                    string query = url.Substring(prefix.Length);
+                    result = "http://www.amazon.com/gp/mas/dl/android?" + query;
                 }
             }
             return result;

@@ -43,11 +43,9 @@ namespace ValnoNor.WebView
             
             if (Application.internetReachability != NetworkReachability.NotReachable)
             {
-                string newUrl = url;
                 // Appends pl as the numeric platform id and loc as the locale. url must not
                 // already carry a query string.
-                newUrl = newUrl + "?pl=" + (int)SB_Globals.PLATFORM_ID + "&loc=" + SB_Globals.LOCALE_ID;
-                url = newUrl;
+                url = url + "?pl=" + (int)SB_Globals.PLATFORM_ID + "&loc=" + SB_Globals.LOCALE_ID;
 
                 _webView.url = url;
             }
