@@ -43,7 +43,7 @@ public class DreamingTests : PlayTest
 	/// <summary>Each placed sticker's id, position in the dream and scale.</summary>
 	static string Layout()
 	{
-		return string.Join("|", Enumerable.Range(0, Background.MaxItems()).Select(i =>
+		return string.Join("|", Enumerable.Range(0, Background.ItemCount()).Select(i =>
 		{
 			Transform t = Background.GetItemAt(i).transform;
 			return FormattableString.Invariant($"{t.Find("Sticker").GetComponent<DreamObject>().objectId},{t.localPosition.x},{t.localPosition.y},{t.localScale.x}");
@@ -124,7 +124,7 @@ public class DreamingTests : PlayTest
 		Assert.False(Background.panning);
 		Tap("BackButton");
 		Wait(2);
-		Assert.Equal(1, Background.MaxItems());
+		Assert.Equal(1, Background.ItemCount());
 		Assert.Single(Host.FindActive("TickButton"));
 
 		Tap("TickButton");
@@ -141,11 +141,11 @@ public class DreamingTests : PlayTest
 		Dream(0, "-1,2");
 		Drag(1, 300, 400);
 		Drag(3, 400, 400);
-		Assert.Equal(0, Background.MaxItems());
+		Assert.Equal(0, Background.ItemCount());
 		Assert.Empty(Host.FindActive("TickButton"));
 
 		Drag(2, 500, 400);
-		Assert.Equal(1, Background.MaxItems());
+		Assert.Equal(1, Background.ItemCount());
 	}
 
 	[Fact]
@@ -172,7 +172,7 @@ public class DreamingTests : PlayTest
 		Dream(0);
 		Assert.Equal(layout, Layout());
 		Dream(3);
-		Assert.Equal(0, Background.MaxItems());
+		Assert.Equal(0, Background.ItemCount());
 	}
 
 	[Fact]

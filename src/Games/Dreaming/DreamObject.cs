@@ -37,23 +37,23 @@ namespace ValnoNor.Games.Dreaming
 		/// Fall speed grows by 150 per second squared, capped at 300 per second.
 		/// </summary>
 		private float _gravity = 150;
-		private float _tvel = 300;
+		private float _maxFallSpeed = 300;
 		private float _fallspeed;
 
 		public float MinIdleTimeout = 2500;
 		public float MaxIdleTimeout = 5000;
 		protected float _timeoutMax = 3000f;
 
-		public void SetObjectType(string type)
+		public void SetAnimName(string animName)
 		{
-			sprite_name = type;	
+			sprite_name = animName;	
 			SetState(STATE_IDLE);
 			warn("OBJECT "+sprite_name);
 		}
 
 		public override void SetState(string state)
 		{
-			// Nothing plays until SetObjectType has given an animation prefix.
+			// Nothing plays until SetAnimName has given an animation prefix.
 			if (_spriteAnimator != null && sprite_name != string.Empty)
 			{
 				if (state == STATE_IDLE)
@@ -121,9 +121,9 @@ namespace ValnoNor.Games.Dreaming
 			{
 				_fallspeed += _gravity * Time.deltaTime;
 
-				if (_fallspeed > _tvel)
+				if (_fallspeed > _maxFallSpeed)
 				{
-					_fallspeed = _tvel;
+					_fallspeed = _maxFallSpeed;
 				}
 
 				// The parent is moved, not this object, so it and its siblings fall together.
@@ -165,8 +165,7 @@ namespace ValnoNor.Games.Dreaming
 		public string DataString()
 		{
 			GameObject mat = gameObject.transform.parent.gameObject;
-			string ds = objectId + "," + mat.transform.localPosition.x.ToString(CultureInfo.InvariantCulture) + "," + mat.transform.localPosition.y.ToString(CultureInfo.InvariantCulture) + "," + mat.transform.localPosition.z.ToString(CultureInfo.InvariantCulture) + "," + mat.transform.localScale.x.ToString(CultureInfo.InvariantCulture) + "," + mat.transform.localScale.y.ToString(CultureInfo.InvariantCulture) + "," + mat.transform.localScale.z.ToString(CultureInfo.InvariantCulture);
-			return ds;
+			return objectId + "," + mat.transform.localPosition.x.ToString(CultureInfo.InvariantCulture) + "," + mat.transform.localPosition.y.ToString(CultureInfo.InvariantCulture) + "," + mat.transform.localPosition.z.ToString(CultureInfo.InvariantCulture) + "," + mat.transform.localScale.x.ToString(CultureInfo.InvariantCulture) + "," + mat.transform.localScale.y.ToString(CultureInfo.InvariantCulture) + "," + mat.transform.localScale.z.ToString(CultureInfo.InvariantCulture);
 		}
 
 		override protected void OnDestroy()

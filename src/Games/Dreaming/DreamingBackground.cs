@@ -106,7 +106,7 @@ namespace ValnoNor.Games.Dreaming
         /// <summary>
         /// Returns the current item count, not the MAX_ITEMS cap.
         /// </summary>
-        public int MaxItems()
+        public int ItemCount()
         {
             return _items.Count;
         }

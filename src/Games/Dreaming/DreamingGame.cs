@@ -132,7 +132,7 @@ public class DreamingGame : SB_GameScene {
 		SetupLevelData();
 		SetupCarousel();
 		
-		_stickerPrefab =transform.Find("StickerHolder").gameObject as GameObject;
+		_stickerPrefab =transform.Find("StickerHolder").gameObject;
 		
 		tk2dBaseSprite carouselBackground = transform.Find("Carousel/CarouselBackground").gameObject.GetComponent<tk2dBaseSprite>();
 		_carouselWidth = carouselBackground.GetBounds().size.x;
@@ -163,7 +163,7 @@ public class DreamingGame : SB_GameScene {
 		// go back to the carousel.
 		_carouselTop = 0-ZoomPoint(_screenHeight)/2+_carouselHeight;
 		
-		_photoHolder =  transform.Find("PhotoHolder").gameObject as GameObject;
+		_photoHolder =  transform.Find("PhotoHolder").gameObject;
 		_photo = _photoHolder.transform.Find("Photo").gameObject;
 		_photoFrame = _photoHolder.transform.Find("PhotoFrame").gameObject;
 		
@@ -173,9 +173,9 @@ public class DreamingGame : SB_GameScene {
 		_photoDefaultHeight =(int) _photo.transform.localScale.y;
 		_cameraButton = transform.Find("CameraButton").GetComponent<SB_Button>();		
 		_tickButton = transform.Find("TickButton").GetComponent<SB_Button>();
-		_replayButton = transform.Find("GameEndPopup/BackButton").GetComponent<SB_Button>();
+		_backButton = transform.Find("GameEndPopup/BackButton").GetComponent<SB_Button>();
 		_menuButton = transform.Find("GameEndPopup/MenuButton").GetComponent<SB_Button>();
-		_backButton = transform.Find("GameEndPopup/ReplayButton").GetComponent<SB_Button>();
+		_replayButton = transform.Find("GameEndPopup/ReplayButton").GetComponent<SB_Button>();
 		
 		// The outer 30% of the screen width on each side is the drag-scroll zone. With width 1024,
 		// _scrollMin is 307.2 and _scrollMax is 716.8.
@@ -237,11 +237,11 @@ public class DreamingGame : SB_GameScene {
 
 			} else if(_idleVONum==1){
 				SB_SoundManager.instance.PlayVoiceQueued("Localised/VO/Narrator/vo_gen_anothergo");
-				_replayButton.gameObject.GetComponent<Animator>().Play("Pulse");
+				_backButton.gameObject.GetComponent<Animator>().Play("Pulse");
 		
 			}	else if(_idleVONum==2){
 				SB_SoundManager.instance.PlayVoiceQueued("Localised/VO/Narrator/vo_gen_playagain");
-				_backButton.gameObject.GetComponent<Animator>().Play("Pulse");
+				_replayButton.gameObject.GetComponent<Animator>().Play("Pulse");
 		
 			}	else if(_idleVONum==3){
 				SB_SoundManager.instance.PlayVoiceQueued("Localised/VO/Narrator/vo_gen_backtomenu");
@@ -354,7 +354,7 @@ public class DreamingGame : SB_GameScene {
 		_carousel.ScrollToPoint(2,.7f);
 		_background.Enable();
 		// The tick (finish) button appears only once at least one sticker is in the scene.
-		if(_background.MaxItems()>0){
+		if(_background.ItemCount()>0){
 			ShowTickButton();
 		} else {
 			_tickButton.gameObject.SetActive(false);
@@ -365,7 +365,7 @@ public class DreamingGame : SB_GameScene {
 	}
 	
 	private void ReshowTick(){
-		if(_background.MaxItems()>0){
+		if(_background.ItemCount()>0){
 			ShowTickButton();
 		} else {
 			_tickButton.gameObject.SetActive(false);
@@ -484,7 +484,7 @@ public class DreamingGame : SB_GameScene {
 		DreamObject dobj = obj.transform.Find("Sticker").gameObject.GetComponent<DreamObject>();
 		StickerDataVO data = StickerManager.instance.GetSticker(objectId);
 		dobj.objectId = objectId;
-		dobj.SetObjectType(data.anim);
+		dobj.SetAnimName(data.anim);
 		dobj.objectType = data.type;
 		// Forcing type 2 in floating scenes means GetObjectScale is never used there. With both
 		// region bounds at zero, its interpolation would divide by zero.
@@ -758,8 +758,8 @@ public class DreamingGame : SB_GameScene {
 		_animationController.PlayAnimation("GameOver");
 		// Handlers are added each time the end menu opens and removed in CloseGameOver. Adding
 		// them twice would fire each press twice.
-		_backButton.OnRelease += HandleOnRelease;
 		_replayButton.OnRelease += HandleOnRelease;
+		_backButton.OnRelease += HandleOnRelease;
 		_menuButton.OnRelease += HandleOnRelease;
 		
 		_idleCounter = .5f;
@@ -768,8 +768,8 @@ public class DreamingGame : SB_GameScene {
 	private void CloseGameOver(){
 		_gameState = GSTATE_GAMEOVER;
 		_animationController.PlayAnimation("GameOver");
-		_backButton.OnRelease -= HandleOnRelease;
 		_replayButton.OnRelease -= HandleOnRelease;
+		_backButton.OnRelease -= HandleOnRelease;
 		_menuButton.OnRelease -= HandleOnRelease;
 	}
 	
@@ -877,7 +877,7 @@ public class DreamingGame : SB_GameScene {
 		}
 		
 			
-		if(_background.MaxItems() > 0) {
+		if(_background.ItemCount() > 0) {
 			if(firsttime){
 				ShowTickButton();
 			} else {
@@ -891,14 +891,14 @@ public class DreamingGame : SB_GameScene {
 	}
 	
 	private void SortItems(){
-		for(int i = 0; i<_background.MaxItems();i++){
+		for(int i = 0; i<_background.ItemCount();i++){
 			GameObject item = _background.GetItemAt(i);
 			PositionItem(item.transform.position,item);
 		}
 	}
 	
 	private void ResortFloaters(){
-		for(int i = 0; i<_background.MaxItems();i++){
+		for(int i = 0; i<_background.ItemCount();i++){
 			GameObject item = _background.GetItemAt(i);
 			DreamObject dreamObj = item.transform.Find("Sticker").gameObject.GetComponent<DreamObject>();
 			
@@ -914,11 +914,11 @@ public class DreamingGame : SB_GameScene {
 	
 	private void PositionItem(Vector3 mousepos, GameObject dobj, bool firsttime = false){
 		float zpos = 5;
-		float carouselPos = _background.transform.position.y;
+		float backgroundY = _background.transform.position.y;
 		// Pointer height as a fraction of screen height from the bottom, corrected for the
 		// background's current lift. With height 768, background y 80 and pointer y 0:
 		// (0+384-80)/768 ≈ 0.396.
-		float ypercent = (mousepos.y + _screenHeight/2 - carouselPos)/_screenHeight;
+		float ypercent = (mousepos.y + _screenHeight/2 - backgroundY)/_screenHeight;
 		
 
 		float scale = 1;
@@ -956,16 +956,16 @@ public class DreamingGame : SB_GameScene {
 		string[] items = parkBuild.Split(new Char[] {'|'});
 		
 		// Index 0 holds the background name written by SaveGameData, so items start at 1. Each
-		// item is "id,x,y,z,rx,ry,rz".
+		// item is "id,x,y,z,sx,sy,sz".
 		for(int i = 1; i<items.Length;i++){
 			string[] itemAttr = items[i].Split(new Char[] {','});
 			int objectId = int.Parse(itemAttr[0]);
 			float xpos = float.Parse(itemAttr[1], CultureInfo.InvariantCulture);
 			float ypos = float.Parse(itemAttr[2], CultureInfo.InvariantCulture);
 			float zpos = float.Parse(itemAttr[3], CultureInfo.InvariantCulture);
-			float xrot = float.Parse(itemAttr[4], CultureInfo.InvariantCulture);
-			float yrot = float.Parse(itemAttr[5], CultureInfo.InvariantCulture);
-			float zrot = float.Parse(itemAttr[6], CultureInfo.InvariantCulture);
+			float xscale = float.Parse(itemAttr[4], CultureInfo.InvariantCulture);
+			float yscale = float.Parse(itemAttr[5], CultureInfo.InvariantCulture);
+			float zscale = float.Parse(itemAttr[6], CultureInfo.InvariantCulture);
 			GameObject g = CreateObject(objectId, new Vector3(xpos,ypos,100));
 			PlaceItem(new Vector3(xpos,ypos,zpos), g, true);
 			// Each restored sticker pushes the first idle prompt back to 2 seconds.
@@ -981,7 +981,7 @@ public class DreamingGame : SB_GameScene {
 		// by LoadGameData.
 		string saveData = _background.GetName();
 		
-		for (int i = 0; i<_background.MaxItems();i++){
+		for (int i = 0; i<_background.ItemCount();i++){
 			DreamObject dobj = _background.GetItemAt(i).transform.Find("Sticker").gameObject.GetComponent<DreamObject>();
 			saveData+="|"+dobj.DataString();
 
@@ -1037,8 +1037,8 @@ public class DreamingGame : SB_GameScene {
 			
 			
 			// Sizes the capture quad from pixel units to camera world units so it covers the view.
-			float camXScale = (float)tk2dCamera.Instance.ScreenExtents.width/(float)Screen.width;
-			float camYScale = (float)tk2dCamera.Instance.ScreenExtents.height/(float)Screen.height;
+			float camXScale = tk2dCamera.Instance.ScreenExtents.width/(float)Screen.width;
+			float camYScale = tk2dCamera.Instance.ScreenExtents.height/(float)Screen.height;
 			
 			
 			Vector3 scale = new Vector3(rect.width*camXScale,rect.height*camYScale, _screenshotHolderQuad.transform.localScale.z);
@@ -1131,13 +1131,13 @@ public class DreamingGame : SB_GameScene {
 	_photoHolder = null;
 	_photo = null;
 	_photoFrame = null;
-	_backButton = null;
 	_replayButton = null;
+	_backButton = null;
 	_menuButton = null;
 	_cameraButton = null;
 	_tickButton = null;
-	_backButton = null;
 	_replayButton = null;
+	_backButton = null;
 	_menuButton = null;
 		base.OnDestroy();
 		GC.Collect();

@@ -125,9 +125,9 @@ namespace ValnoNor.Games.Dreaming
             // get the current item 
             if (_currentBubble < _bubbles.Count)
             {
-                GameObject currentOnj = (GameObject)_bubbles[_currentBubble];
+                GameObject currentObj = (GameObject)_bubbles[_currentBubble];
 
-                Animator anim = currentOnj.GetComponent<Animator>();
+                Animator anim = currentObj.GetComponent<Animator>();
                 if (_currentBubble != _selection)
                 {
                     anim.Play("BubbleBurst");
