@@ -33,7 +33,7 @@ namespace ValnoNor.Games.DanceMat
 
 		private int _gameState;
 
-		private ArrayList _buttons = new ArrayList();
+		private ArrayList _pads = new ArrayList();
 		private ArrayList _lights = new ArrayList();
 		private ArrayList _lastLights = new ArrayList();
 		private ArrayList _chars = new ArrayList();
@@ -116,8 +116,8 @@ namespace ValnoNor.Games.DanceMat
 
 			for (int i = 0; i < lights.transform.childCount; i++)
 			{
-				GameObject light = lights.transform.GetChild(i).gameObject;
-				_buttons.Add(light);
+				GameObject pad = lights.transform.GetChild(i).gameObject;
+				_pads.Add(pad);
 			}
 
 			_chars.Add(transform.Find("Game/Sarah").gameObject.GetComponent<DanceMatAnimatedChars>());
@@ -277,11 +277,11 @@ namespace ValnoNor.Games.DanceMat
 		/// </summary>
 		private void SetLights()
 		{
-			int lightsTo = Random.Range(0, _maxLights) + 1;
+			int lightCount = Random.Range(0, _maxLights) + 1;
 
 			_lights.Clear();
 
-			for (int i = 0; i < _buttons.Count; i++)
+			for (int i = 0; i < _pads.Count; i++)
 			{
 				if (!_lastLights.Contains(i))
 				{
@@ -290,7 +290,7 @@ namespace ValnoNor.Games.DanceMat
 			}
 
 			// If fewer pads remain than requested, all the remaining ones light.
-			while (_lights.Count > lightsTo)
+			while (_lights.Count > lightCount)
 			{
 				_lights.RemoveAt(Random.Range(0, _lights.Count));
 			}
@@ -299,21 +299,20 @@ namespace ValnoNor.Games.DanceMat
 
 			for (int i = 0; i < _lights.Count; i++)
 			{
-				int cl = (int)_lights[i];
-				_lastLights.Add(cl);
+				_lastLights.Add((int)_lights[i]);
 			}
 
-			for (int i = 0; i < _buttons.Count; i++)
+			for (int i = 0; i < _pads.Count; i++)
 			{
-				GameObject tg = (GameObject)_buttons[i];
+				GameObject pad = (GameObject)_pads[i];
 
 				if (_lights.Contains(i))
 				{
-					tg.transform.Find("Light").gameObject.SetActive(true);
+					pad.transform.Find("Light").gameObject.SetActive(true);
 				}
 				else
 				{
-					tg.transform.Find("Light").gameObject.SetActive(false);
+					pad.transform.Find("Light").gameObject.SetActive(false);
 				}
 			}
 
@@ -329,19 +328,19 @@ namespace ValnoNor.Games.DanceMat
 		}
 		private void LightsOff()
 		{
-			for (int i = 0; i < _buttons.Count; i++)
+			for (int i = 0; i < _pads.Count; i++)
 			{
-				GameObject tg = (GameObject)_buttons[i];
+				GameObject pad = (GameObject)_pads[i];
 
-				tg.transform.Find("Light").gameObject.SetActive(false);
+				pad.transform.Find("Light").gameObject.SetActive(false);
 			}
 		}
 
-		private void PlayBeam(GameObject tlight)
+		private void PlayBeam(GameObject pad)
 		{
-			AnimatedSprite beam = tlight.transform.Find("Beam/Beam").GetComponent<AnimatedSprite>();
+			AnimatedSprite beam = pad.transform.Find("Beam/Beam").GetComponent<AnimatedSprite>();
 			beam.PlayAnimation("Beam/Play");
-			AnimatedSprite sparkle = tlight.transform.Find("Beam/Sparkle").GetComponent<AnimatedSprite>(); 
+			AnimatedSprite sparkle = pad.transform.Find("Beam/Sparkle").GetComponent<AnimatedSprite>(); 
 		}
 
 		/// <summary>
@@ -352,20 +351,20 @@ namespace ValnoNor.Games.DanceMat
 		{
 			for (int i = 0; i < _lights.Count; i++)
 			{
-				int tindex = (int)_lights[i];
-				GameObject tlight = (GameObject)_buttons[tindex];
+				int padIndex = (int)_lights[i];
+				GameObject pad = (GameObject)_pads[padIndex];
 
-				BoxCollider2D retCap = tlight.transform.Find("Light").GetComponent<BoxCollider2D>();
+				BoxCollider2D lightCollider = pad.transform.Find("Light").GetComponent<BoxCollider2D>();
 
-				tpos.z = retCap.transform.position.z;
-				if (retCap.bounds.Contains(tpos))
+				tpos.z = lightCollider.transform.position.z;
+				if (lightCollider.bounds.Contains(tpos))
 				{
 					// Stepping the index back keeps the loop on the item that shifted into this
 					// slot after removal.
 					_lights.RemoveAt(i);
-					tlight.transform.Find("Light").gameObject.SetActive(false);
+					pad.transform.Find("Light").gameObject.SetActive(false);
 					i--;
-					PlayBeam(tlight);
+					PlayBeam(pad);
 					PlaySuccessVO();
 
 					int snum = 1 + Random.Range(0, 2);
@@ -374,7 +373,7 @@ namespace ValnoNor.Games.DanceMat
 				}
 				else
 				{
-					AnimatedSprite sparkle = tlight.transform.Find("Beam/Sparkle").GetComponent<AnimatedSprite>();
+					AnimatedSprite sparkle = pad.transform.Find("Beam/Sparkle").GetComponent<AnimatedSprite>();
 					sparkle.PlayAnimation("Sparkles/Play");
 				}
 			}
@@ -426,10 +425,10 @@ namespace ValnoNor.Games.DanceMat
 				{
 					_endCount = _endGap;
 
-					int random = Random.Range(0, _buttons.Count);
-					GameObject tlight = (GameObject)_buttons[random];
+					int padIndex = Random.Range(0, _pads.Count);
+					GameObject pad = (GameObject)_pads[padIndex];
 
-					PlayBeam(tlight);
+					PlayBeam(pad);
 				}
 			}
 

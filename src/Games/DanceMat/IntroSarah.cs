@@ -18,7 +18,7 @@ namespace ValnoNor.Games.DanceMat
 		protected float _timeoutMax = 2880f;
 		public string CharacterName = string.Empty;
 		private string _animIdle;
-		private string _animPlace;
+		private string _animDance;
 
 		protected override void Start()
 		{
@@ -27,7 +27,7 @@ namespace ValnoNor.Games.DanceMat
 			_timeoutMax = MinIdleTimeout + (int)UnityEngine.Random.Range(0f, MaxIdleTimeout - MinIdleTimeout);
 
 			_animIdle = CharacterName + "/Idle";
-			_animPlace = CharacterName + "/Dance";
+			_animDance = CharacterName + "/Dance";
 
 			base.Start();
 		}
@@ -60,7 +60,7 @@ namespace ValnoNor.Games.DanceMat
 			}
 			else if (state == STATE_DANCE)
 			{
-				_spriteAnimator.Play(_animPlace);
+				_spriteAnimator.Play(_animDance);
 			}
 
 			base.SetState(state);
