@@ -12,7 +12,7 @@ namespace ValnoNor.Games.SameBread
     public class OutroChar : AnimatedSprite
     { 
         public const string STATE_IDLE      = "stateIdle";
-        public const string STATE_PLACE      = "statePlace";
+        public const string STATE_CELEBRATE      = "statePlace";
 
         /// <summary>
         /// Values are in milliseconds: 1440 and 2880.
@@ -25,7 +25,7 @@ namespace ValnoNor.Games.SameBread
         public string       CharacterName   = string.Empty;
 
         string _animIdle;
-        string _animPlace;
+        string _animCelebrate;
 
         GameObject _eye;
 
@@ -38,7 +38,7 @@ namespace ValnoNor.Games.SameBread
             _timeoutMax = MinIdleTimeout + (int)UnityEngine.Random.Range(0, MaxIdleTimeout - MinIdleTimeout);
          
             _animIdle = CharacterName+"/Idle";
-            _animPlace = CharacterName+"/Celebrate";  
+            _animCelebrate = CharacterName+"/Celebrate";  
              
             base.Start(); 
         }
@@ -63,7 +63,7 @@ namespace ValnoNor.Games.SameBread
                                  
         public void Celebrate()
         {
-            SetState(STATE_PLACE);
+            SetState(STATE_CELEBRATE);
         }
 
         public override void SetState(string state)
@@ -73,10 +73,10 @@ namespace ValnoNor.Games.SameBread
                 _eye.SetActive(true);
                 _spriteAnimator.Play(_animIdle);
             }
-            else if(state == STATE_PLACE)
+            else if(state == STATE_CELEBRATE)
             {
                 _eye.SetActive(false);
-                _spriteAnimator.Play(_animPlace);
+                _spriteAnimator.Play(_animCelebrate);
             }
             // The base always receives the state after the clip starts.
             base.SetState(state);

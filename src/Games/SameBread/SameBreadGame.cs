@@ -177,8 +177,8 @@ namespace ValnoNor.Games.SameBread
 				_dealSpeed = 1f;
 				_nextMatch = 8;
 				_matchVOMax = 40;
-				tk2dBaseSprite s2 = transform.Find("Game/Scores/Score1").gameObject.GetComponent<tk2dBaseSprite>();
-				s2.SetSprite ("counter_box_orange");
+				tk2dBaseSprite scoreBox = transform.Find("Game/Scores/Score1").gameObject.GetComponent<tk2dBaseSprite>();
+				scoreBox.SetSprite ("counter_box_orange");
 			}
 			// Saves the configured interval, because _nextMatch itself is consumed as cards are
 			// dealt.
@@ -444,12 +444,12 @@ namespace ValnoNor.Games.SameBread
 			
 			card.transform.position = new Vector2 (card.transform.position.x + offset, card.transform.position.y); 
 			
-			tk2dBaseSprite spr = card.transform.Find ("Card").gameObject.GetComponent<tk2dBaseSprite> ();
-			string s = "card_0" + (_cardNums[_currentPlayer]+1); 
+			tk2dBaseSprite cardSprite = card.transform.Find ("Card").gameObject.GetComponent<tk2dBaseSprite> ();
+			string spriteName = "card_0" + (_cardNums[_currentPlayer]+1); 
 			if (_cardNums[_currentPlayer] >= 9)
-				s = "card_" + (_cardNums[_currentPlayer]+1); 
+				spriteName = "card_" + (_cardNums[_currentPlayer]+1); 
 			
-			spr.SetSprite (s);
+			cardSprite.SetSprite (spriteName);
 			
 			_cardAnim = card.GetComponent<Animator> ();
 			// Each player has five deal animations (1 to _maxCards), one for each slot in the
@@ -464,11 +464,11 @@ namespace ValnoNor.Games.SameBread
 				ArrayList cds = (ArrayList)_cards[c];
 				for (int n=0;n<cds.Count;n++) {
 					GameObject cd = (GameObject)cds[n];
-					tk2dBaseSprite s2 = cd.transform.Find ("Card").gameObject.GetComponent<tk2dBaseSprite> ();
-					s2.SortingOrder = s2.SortingOrder - 1;
+					tk2dBaseSprite dealtSprite = cd.transform.Find ("Card").gameObject.GetComponent<tk2dBaseSprite> ();
+					dealtSprite.SortingOrder = dealtSprite.SortingOrder - 1;
 				}
 			}
-			spr.SortingOrder = 35;
+			cardSprite.SortingOrder = 35;
 			
 			pCards.Add (card);
 			
@@ -749,8 +749,8 @@ namespace ValnoNor.Games.SameBread
 			for (int s=0;s<_maxPlayers;s++) 
 			{
 				// Score objects are named Score0 and Score1, matching the array index.
-				Text score1 = transform.Find ("Game/Scores/Score"+s+"/Text").gameObject.GetComponent<Text> ();
-				score1.text = string.Empty + _scores [s];
+				Text scoreText = transform.Find ("Game/Scores/Score"+s+"/Text").gameObject.GetComponent<Text> ();
+				scoreText.text = string.Empty + _scores [s];
 			}
 
 			// Entering scoring stops dealing and input until the win animation finishes.

@@ -41,8 +41,8 @@ namespace ValnoNor.Games.StarSymphony
 		private ArrayList _players = new ArrayList();
 		private ArrayList _stars = new ArrayList();
 
-		private float _starCount = 1.0f;
-		private float _starSpeed = 0.5f;
+		private float _starTimer = 1.0f;
+		private float _starInterval = 0.5f;
 
 		protected override void Start(){
 			// Config saved by a gating popup takes priority over the incoming scene config, and it
@@ -159,12 +159,12 @@ namespace ValnoNor.Games.StarSymphony
 						}
 					}
 					
-					_starCount -= Time.deltaTime;
+					_starTimer -= Time.deltaTime;
 					
-					// Every _starSpeed (0.5 s) it rolls for a star. At 40% average volume the
+					// Every _starInterval (0.5 s) it rolls for a star. At 40% average volume the
 					// chance is 40%, at 0% none spawn.
-					if(_starCount <= 0){
-						_starCount = _starSpeed;
+					if(_starTimer <= 0){
+						_starTimer = _starInterval;
 						
 						if(UnityEngine.Random.Range(0f,100f) < 100 * VolumePercent()){
 							AddStar();
@@ -194,13 +194,13 @@ namespace ValnoNor.Games.StarSymphony
 		private void DonkeyColour(){
 			// Alpha runs from 0.5 at silence up to 1 at 50% volume or more. For example 0.3 gives
 			// 0.8.
-			float v = VolumePercent()+0.5f;
+			float alpha = VolumePercent()+0.5f;
 
-			if(v > 1){
-				v = 1;
+			if(alpha > 1){
+				alpha = 1;
 			}
 
-			_donkey.color = new UnityEngine.Color(_donkey.color.r,_donkey.color.g,_donkey.color.b,v); 
+			_donkey.color = new UnityEngine.Color(_donkey.color.r,_donkey.color.g,_donkey.color.b,alpha); 
 		}
 		
 		private float VolumePercent(){

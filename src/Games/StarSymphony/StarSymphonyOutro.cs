@@ -12,8 +12,8 @@ namespace ValnoNor.Games.StarSymphony{
 
 		private int vonum;
 		private ArrayList _stars = new ArrayList();
-		private float _starCount = 1f;
-		private float _starSpeed = 0.5f;
+		private float _starTimer = 1f;
+		private float _starInterval = 0.5f;
 
 		private void Start (){
 
@@ -87,11 +87,11 @@ namespace ValnoNor.Games.StarSymphony{
 		protected override void Update (){
 			
 			// Seconds left until the next star; the first star appears after about one second.
-			_starCount-=Time.deltaTime;
+			_starTimer-=Time.deltaTime;
 			
-			if(_starCount <= 0){
+			if(_starTimer <= 0){
 				// Next gap is 0.5 to 2 seconds, e.g. 0.5 + 1.2 = 1.7 seconds.
-				_starCount = _starSpeed + Random.Range(0f, 1.5f);
+				_starTimer = _starInterval + Random.Range(0f, 1.5f);
 				AddStar();
 			}
 			

@@ -32,7 +32,7 @@ namespace ValnoNor.Games.StarSymphony{
 		private string _animStart;
 		private string _animStop;
 		private string _animEyesIdle;
-		private int _playing;
+		private int _layerCount;
 
 		private GameObject _eye;
 		private AudioSource _musicChan;
@@ -58,7 +58,7 @@ namespace ValnoNor.Games.StarSymphony{
 
 		public float GetVolumePercent(){
 			// Ranges from 0 to 1, e.g. 2 of 3 tunes gives about 0.67.
-			return (float)_playing/(float)_maxTunes;
+			return (float)_layerCount/(float)_maxTunes;
 		}
 
 
@@ -87,13 +87,13 @@ namespace ValnoNor.Games.StarSymphony{
 
 
 		public void TapPlay(){
-			_playing++;
+			_layerCount++;
 			
 			// A tap past _maxTunes resets the count and stops the music, so taps cycle 1, 2, 3,
 			// stop.
-			if(_playing > _maxTunes){
+			if(_layerCount > _maxTunes){
 				
-				_playing = 0;
+				_layerCount = 0;
 
 				SetState (STATE_STOP);
 				_musicChan.Stop();
@@ -137,9 +137,9 @@ namespace ValnoNor.Games.StarSymphony{
 			if (CharacterName == "Duck") {
 				// Each tune adds 0.5 pitch, e.g. the third tune plays at 1.9 for Duck and 2.0 for
 				// others.
-				_musicChan.pitch = 0.9f + ((_playing-1) * 0.5f);
+				_musicChan.pitch = 0.9f + ((_layerCount-1) * 0.5f);
 			} else {
-				_musicChan.pitch = 1.0f + ((_playing-1) * 0.5f);
+				_musicChan.pitch = 1.0f + ((_layerCount-1) * 0.5f);
 			}
 		}
 
@@ -176,7 +176,7 @@ namespace ValnoNor.Games.StarSymphony{
 			} else if (state == STATE_LOOPING){
 				
 				// Clip name carries the tune count, e.g. "Name/Loop2".
-				_spriteAnimator.Play( _animLoop+""+_playing );
+				_spriteAnimator.Play( _animLoop+""+_layerCount );
 
 			} else if (state == STATE_START){
 				_spriteAnimator.Play( _animStart );
