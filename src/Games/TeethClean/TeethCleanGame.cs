@@ -359,21 +359,20 @@ namespace ValnoNor.Games.TeethClean
 			{
 				GameObject _crumbClone = (GameObject)Instantiate(transform.Find("Game/Crumb").gameObject);
 				
-				tk2dBaseSprite _spr = _crumbClone.GetComponent<tk2dBaseSprite>();
-				_spr.SetSprite("Crumb_"+ (UnityEngine.Random.Range(0, CRUMB_TYPES)+1));
+				tk2dBaseSprite _crumbSprite = _crumbClone.GetComponent<tk2dBaseSprite>();
+				_crumbSprite.SetSprite("Crumb_"+ (UnityEngine.Random.Range(0, CRUMB_TYPES)+1));
 				
-				Vector2 _newPos = new Vector2(UnityEngine.Random.Range(minX, maxX)+_crumbOffset.x, UnityEngine.Random.Range(minY, maxY)+_crumbOffset.y);
-				_crumbClone.transform.position = _newPos;
+				_crumbClone.transform.position = new Vector2(UnityEngine.Random.Range(minX, maxX)+_crumbOffset.x, UnityEngine.Random.Range(minY, maxY)+_crumbOffset.y);
 				// Crumbs are parented after they are positioned, so they follow the PlayArea as
 				// the character walks and zooms.
 				_crumbClone.transform.parent = _currentPlayer.transform.Find("PlayArea").gameObject.transform;
 				_crumbs.Add(_crumbClone);
 				
-				Crumb _crm = _crumbClone.GetComponent<Crumb>();
-				_crm.velocity = new Vector2(0,0);
+				Crumb _crumb = _crumbClone.GetComponent<Crumb>();
+				_crumb.velocity = new Vector2(0,0);
 				// Each new crumb starts at rest with the full toughness for the current
 				// difficulty.
-				_crm.crumbLife = _teethToughness;
+				_crumb.crumbLife = _teethToughness;
 			}
 			
 			_currentPlayer.SetActive(true);
@@ -447,7 +446,6 @@ namespace ValnoNor.Games.TeethClean
 		
 		protected override void UpdateReady()
 		{		
-			// case 50288
 			if(Input.GetMouseButtonDown(0))
 			{
 				_mouseDown = true;
@@ -551,19 +549,19 @@ namespace ValnoNor.Games.TeethClean
 				{
 					Vector3 pt = Camera.main.ScreenToWorldPoint (Input.mousePosition);
 					
-					float ansY = pt.y;
+					float brushY = pt.y;
 					
 					// Only the upward movement is clamped. X and the lower edge follow the pointer
 					// freely.
 					if (pt.y > _screenMaxY)
 					{
-						ansY = _screenMaxY;
+						brushY = _screenMaxY;
 					}
 					
-					_brush.transform.position = new Vector2(pt.x, ansY);		
+					_brush.transform.position = new Vector2(pt.x, brushY);		
 					
 					
-					tk2dSpriteAnimator _bsprAnim = _brush.transform.Find("Brush/Brush").gameObject.GetComponent<tk2dSpriteAnimator>();
+					tk2dSpriteAnimator _brushAnimator = _brush.transform.Find("Brush/Brush").gameObject.GetComponent<tk2dSpriteAnimator>();
 					
 					PolygonCollider2D col = _currentPlayer.GetComponent<PolygonCollider2D>();
 				
@@ -571,7 +569,7 @@ namespace ValnoNor.Games.TeethClean
 					// is detected even above the cap.
 					if (col.OverlapPoint(new Vector2(pt.x, pt.y)))
 					{
-						_bsprAnim.Play ("Brush/Brushing");
+						_brushAnimator.Play ("Brush/Brushing");
 						if (_currentPlayerNum > 2)
 						{
 							TeethCleanEye _eye1 = _currentPlayer.transform.Find("PlayArea/Eye1").gameObject.GetComponent<TeethCleanEye>();
@@ -607,7 +605,7 @@ namespace ValnoNor.Games.TeethClean
 					}
 					else
 					{
-						_bsprAnim.Play ("Brush/Idle");
+						_brushAnimator.Play ("Brush/Idle");
 						
 						if (_currentPlayerNum > 2)
 						{
@@ -618,36 +616,36 @@ namespace ValnoNor.Games.TeethClean
 						}					
 					}
 					
-					BoxCollider2D _bcol = _brush.GetComponent<BoxCollider2D>();
+					BoxCollider2D _brushCollider = _brush.GetComponent<BoxCollider2D>();
 					for (int i = 0; i < _crumbs.Count; i++)
 					{
 						GameObject _crumbClone = (GameObject)_crumbs[i];
-						Crumb _crm = _crumbClone.GetComponent<Crumb>();
+						Crumb _crumb = _crumbClone.GetComponent<Crumb>();
 						
-						if (_crm.crumbLife > 0)
+						if (_crumb.crumbLife > 0)
 						{						
 							// A crumb wears down only while it lies inside the brush's box
 							// collider. Its toughness drops by the frame time.
-							if (_bcol.OverlapPoint(_crm.gameObject.transform.position))
+							if (_brushCollider.OverlapPoint(_crumb.gameObject.transform.position))
 							{
-								_crm.crumbLife-= Time.deltaTime;
-								if (_crm.crumbLife <= 0)
+								_crumb.crumbLife-= Time.deltaTime;
+								if (_crumb.crumbLife <= 0)
 								{
 									// A loosened crumb is flung upward at 100 to 150 and sideways
 									// by up to ±50, then falls under a gravity of 300 per second
 									// squared.
 									float dx = UnityEngine.Random.Range(-50f, 50f);
 									float dy = UnityEngine.Random.Range(100f, 150f);
-									_crm.velocity = new Vector2(dx, dy);
+									_crumb.velocity = new Vector2(dx, dy);
 								}
 							}
 						}
 						else
 						{						
-							_crm.velocity = new Vector2(_crm.velocity.x, _crm.velocity.y-(Time.deltaTime*300));
-							_crm.gameObject.transform.position = new Vector2(_crm.gameObject.transform.position.x+(Time.deltaTime*_crm.velocity.x), _crm.gameObject.transform.position.y+(Time.deltaTime*_crm.velocity.y));
+							_crumb.velocity = new Vector2(_crumb.velocity.x, _crumb.velocity.y-(Time.deltaTime*300));
+							_crumb.gameObject.transform.position = new Vector2(_crumb.gameObject.transform.position.x+(Time.deltaTime*_crumb.velocity.x), _crumb.gameObject.transform.position.y+(Time.deltaTime*_crumb.velocity.y));
 							
-							if (_crm.gameObject.transform.position.y < -400)
+							if (_crumb.gameObject.transform.position.y < -400)
 							{
 								// Removing an entry while looping forward requires stepping i
 								// back, so the next crumb is not skipped.
@@ -663,14 +661,13 @@ namespace ValnoNor.Games.TeethClean
 					if (_crumbs.Count <= 0)
 					{
 						//Play anim						
-						tk2dSpriteAnimator _spr = _currentPlayer.transform.Find("PlayArea/Sparkle").gameObject.GetComponent<tk2dSpriteAnimator>();
-						_spr.Play("Sparkle/Play");
+						tk2dSpriteAnimator _sparkle = _currentPlayer.transform.Find("PlayArea/Sparkle").gameObject.GetComponent<tk2dSpriteAnimator>();
+						_sparkle.Play("Sparkle/Play");
 						
  						// Range(0, 2) returns 0 or 1, so SndTing1 or SndTing2 is played.
  						SB_SoundManager.instance.PlaySound("Audio/SFX/Games/TeethClean/SndTing" + (1+UnityEngine.Random.Range(0, 2)), 0.8f);						
 						
-						tk2dSpriteAnimator _bspr = _brush.transform.Find("Brush/Brush").gameObject.GetComponent<tk2dSpriteAnimator>();
-						_bspr.Play("Brush/Idle");
+						_brushAnimator.Play("Brush/Idle");
 						
 						Animator anim = _brush.GetComponent<Animator>();
 						anim.Play("BrushOff");
@@ -688,7 +685,6 @@ namespace ValnoNor.Games.TeethClean
 					}
 				}
 			
-				//case 50288
 				if(_mouseDown)
 				{
 					ResetIdle();

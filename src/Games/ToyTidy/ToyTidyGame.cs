@@ -136,8 +136,7 @@ namespace ValnoNor.Games.ToyTidy
             GameObject drawers = transform.Find("Game/Drawers").gameObject;
             for (int i=0; i<drawers.transform.childCount; i++)
             {
-                GameObject t = drawers.transform.GetChild(i).gameObject;
-                _drawers.Add( t );
+                _drawers.Add( drawers.transform.GetChild(i).gameObject );
             }
             SetupBoard();
             SetupCarousel();
@@ -166,22 +165,22 @@ namespace ValnoNor.Games.ToyTidy
         /// </summary>
         private void SetupBoard()
         {
-            int num = 0;
+            int layout = 0;
             if (_skillLevel == 0)
             {
                 _numMissing = 3;
                 // Random.Range with int arguments excludes the maximum, so this picks 0 to 2, one
                 // per layout below.
-                num = Random.Range(0, 3);
-                if (num == 0)
+                layout = Random.Range(0, 3);
+                if (layout == 0)
                 {
                     _board = new int[,] { { 0, 0, 0, 0, 0, 0, 0 }, { 9, 0, 0, 9, 0, 0, 9 }, { 6, 2, 2, 2, 2, 2, 3 }, { 5, 2, 2, 2, 2, 2, 4 } };
                 }
-                else if (num == 1)
+                else if (layout == 1)
                 {
                     _board = new int[,] { { 9, 0, 0, 0, 0, 0, 9 }, { 6, 2, 2, 2, 2, 2, 3 }, { 1, 0, 0, 9, 0, 0, 1 }, { 5, 2, 2, 2, 2, 2, 4 } };
                 }
-                else if (num == 2)
+                else if (layout == 2)
                 {
                     _board = new int[,] { { 6, 2, 2, 2, 2, 2, 3 }, { 1, 0, 0, 9, 0, 0, 1 }, { 1, 9, 0, 0, 0, 9, 1 }, { 5, 2, 2, 2, 2, 2, 4 } };
                 }
@@ -191,20 +190,20 @@ namespace ValnoNor.Games.ToyTidy
             else if (_skillLevel == 1)
             {
                 _numMissing = 5;
-                num = Random.Range(0, 4);
-                if (num == 0)
+                layout = Random.Range(0, 4);
+                if (layout == 0)
                 {
                     _board = new int[,] { {0,0,6,2,3,0,9}, {6,2,4,9,5,2,3}, {1,9,0,0,0,0,1}, {5,2,2,2,2,2,4} };
                 }
-                else if (num == 1)
+                else if (layout == 1)
                 {
                     _board = new int[,] { {0,9,0,0,0,0,0}, {6,2,3,9,6,2,3}, {1,0,5,2,4,9,1}, {5,2,2,2,2,2,4} };
                 }
-                else if (num == 2)
+                else if (layout == 2)
                 {
                     _board = new int[,] { {6,2,3,9,6,2,3}, {1,9,1,0,1,9,1}, {1,0,5,2,4,0,1}, {5,2,2,2,2,2,4} };
                 }
-                else if (num == 3)
+                else if (layout == 3)
                 {
                     _board = new int[,] { {6,2,3,6,2,2,3}, {1,9,1,5,3,9,1}, {1,0,5,2,4,9,1}, {5,2,2,2,2,2,4} };
                 }
@@ -212,24 +211,24 @@ namespace ValnoNor.Games.ToyTidy
             else
             {
                 _numMissing = 8;
-                num = Random.Range(0, 5);
-                if (num == 0)
+                layout = Random.Range(0, 5);
+                if (layout == 0)
                 {
                     _board = new int[,] { {6,3,9,0,9,6,3}, {1,5,3,0,0,1,1}, {1,9,5,2,2,4,1}, {5,2,2,2,2,2,4} };
                 }
-                else if (num == 1)
+                else if (layout == 1)
                 {
                     _board = new int[,] { {9,6,2,2,3,9,0}, {0,5,3,0,5,2,3}, {6,2,4,9,0,0,1}, {5,2,2,2,2,2,4} };
                 }
-                else if (num == 2)
+                else if (layout == 2)
                 {
                     _board = new int[,] { {6,2,2,2,2,3,0}, {1,9,6,2,2,4,9}, {1,9,5,2,2,2,3}, {5,2,2,2,2,2,4} };
                 }
-                else if (num == 3)
+                else if (layout == 3)
                 {
                     _board = new int[,] { {6,2,3,6,2,2,3}, {1,9,1,5,3,9,1}, {1,0,5,2,4,9,1}, {5,2,2,2,2,2,4} };
                 }
-                else if (num == 4)
+                else if (layout == 4)
                 {
                     _board = new int[,] { {0,0,6,3,9,6,3}, {9,6,4,5,3,1,1}, {6,4,9,0,5,4,1}, {5,2,2,2,2,2,4} };
                 }
@@ -241,17 +240,17 @@ namespace ValnoNor.Games.ToyTidy
 
         private void AddTrain()
         {
-            GameObject t = transform.Find("Game/Train").gameObject;
-            for (int i=0; i<t.transform.childCount; i++)
+            GameObject train = transform.Find("Game/Train").gameObject;
+            for (int i=0; i<train.transform.childCount; i++)
             {
-                GameObject tr = t.transform.GetChild(i).gameObject;
-                _train.Add(tr);
+                GameObject car = train.transform.GetChild(i).gameObject;
+                _train.Add(car);
 
                 // Cars are placed right to left from column 4 of the bottom row, heading in
                 // direction 1. Every bottom row in SetupBoard is the straight 5,2,2,2,2,2,4, so
                 // columns 0 to 4 are track only when there are at most five cars.
-                tr.transform.position = _tiles[3,4 - i].transform.position;
-                TrainPart part = tr.GetComponent<TrainPart>();
+                car.transform.position = _tiles[3,4 - i].transform.position;
+                TrainPart part = car.GetComponent<TrainPart>();
                 part.direction = 1;
                 part.pos = new Vector2(4-i, 3);
             }
@@ -268,30 +267,30 @@ namespace ValnoNor.Games.ToyTidy
             if (_drawerNum < 3)
             {
                 GameObject toy = ((Toy)_toys[_drawerNum]).gameObject;
-                GameObject draw = (GameObject)_drawers[_drawerNum];
-		        float diffX = draw.transform.position.x - toy.transform.position.x;
-		        float diffY = draw.transform.position.y - toy.transform.position.y;
-		        float frameDist = Mathf.Sqrt(diffX*diffX+diffY*diffY);
+                GameObject drawer = (GameObject)_drawers[_drawerNum];
+		        float diffX = drawer.transform.position.x - toy.transform.position.x;
+		        float diffY = drawer.transform.position.y - toy.transform.position.y;
+		        float distance = Mathf.Sqrt(diffX*diffX+diffY*diffY);
                 // At 400 units per second and 60 fps this is about 6.7 units per frame.
                 float moveDist = Time.deltaTime * TOY_SPEED;
                 
-		        if (frameDist <= moveDist)
+		        if (distance <= moveDist)
                 {
-                    toy.transform.position = draw.transform.position;
+                    toy.transform.position = drawer.transform.position;
                     toy.transform.localScale = new Vector2(0.4f, 0.4f);
-                    toy.transform.parent = draw.transform.Find("Drawer").gameObject.transform;
+                    toy.transform.parent = drawer.transform.Find("Drawer").gameObject.transform;
                     tk2dBaseSprite tbs = toy.GetComponent<tk2dBaseSprite>();
                     tbs.SortingOrder = 6;
                     _drawerNum++;
-                    Animator drawAnim = draw.GetComponent<Animator>();
-                    drawAnim.Play("Close");
+                    Animator drawerAnim = drawer.GetComponent<Animator>();
+                    drawerAnim.Play("Close");
                     SB_SoundManager.instance.PlaySound("Audio/SFX/Games/ToyTidy/SndSwitch1", 0.6f);
                 }
                 else
                 {
-                    // diffX/frameDist and diffY/frameDist form the unit direction. frameDist is
+                    // diffX/distance and diffY/distance form the unit direction. distance is
                     // above moveDist here, so it is never zero.
-                    toy.transform.position = new Vector2(toy.transform.position.x+diffX/frameDist*moveDist, toy.transform.position.y+diffY/frameDist*moveDist);
+                    toy.transform.position = new Vector2(toy.transform.position.x+diffX/distance*moveDist, toy.transform.position.y+diffY/distance*moveDist);
                 }
             }
 		    else
@@ -307,27 +306,27 @@ namespace ValnoNor.Games.ToyTidy
             // The caller passes the remaining fraction of the tile (1 at entry, 0 at exit);
             // flipping it makes pc the progress across the current tile.
             pc = 1.0f - pc;
-            bool gotNone = true;
+            bool allCollected = true;
             for (int i=0; i<_train.Count; i++)
             {
-                GameObject tr = (GameObject)_train[i];
-                TrainPart part = tr.GetComponent<TrainPart>();
+                GameObject car = (GameObject)_train[i];
+                TrainPart part = car.GetComponent<TrainPart>();
                 Debug.LogError((int)part.pos.y + " " + (int)part.pos.x);
                 int tiletype = _board[(int)part.pos.y, (int)part.pos.x];
                 GameObject tile = _tiles[(int)part.pos.y, (int)part.pos.x];
 
-                Vector2 s = GetStartPos(tile, tiletype, part.direction);
-                Vector2 e = GetEndPos(tile, tiletype, part.direction);
-                tr.transform.rotation = Quaternion.Euler(new Vector3(0, 0, GetRot(part.direction)-pc*GetRotChange(tiletype, part.direction)));
+                Vector2 startPos = GetStartPos(tile, tiletype, part.direction);
+                Vector2 endPos = GetEndPos(tile, tiletype, part.direction);
+                car.transform.rotation = Quaternion.Euler(new Vector3(0, 0, GetRot(part.direction)-pc*GetRotChange(tiletype, part.direction)));
                 // Types 1 and 2 are straights and move linearly; types 3 to 6 are corners and are
                 // slerped between the two edge midpoints.
                 if (tiletype < 3)
                 {
-                    tr.transform.position = new Vector2(s.x+(e.x-s.x)*pc, s.y+(e.y-s.y)*pc);
+                    car.transform.position = new Vector2(startPos.x+(endPos.x-startPos.x)*pc, startPos.y+(endPos.y-startPos.y)*pc);
                 }
                 else
                 {
-                    tr.transform.position = Vector3.Slerp(s, e, pc);
+                    car.transform.position = Vector3.Slerp(startPos, endPos, pc);
                 }
 			    // The tile step happens only on the frame pc reaches exactly 1, which the caller
 			    // guarantees by clamping _trainTileDist to 0 before dividing.
@@ -341,16 +340,16 @@ namespace ValnoNor.Games.ToyTidy
                 if (i < _toys.Count)
                 {
                     Toy toy = (Toy)_toys[i];
-                    float diffX = tr.transform.position.x - toy.gameObject.transform.position.x;
-                    float diffY = tr.transform.position.y - toy.gameObject.transform.position.y;
-                    float frameDist = Mathf.Sqrt(diffX * diffX + diffY * diffY);
+                    float diffX = car.transform.position.x - toy.gameObject.transform.position.x;
+                    float diffY = car.transform.position.y - toy.gameObject.transform.position.y;
+                    float distance = Mathf.Sqrt(diffX * diffX + diffY * diffY);
                     if (!toy.collected)
                     {
-                        gotNone = false;
+                        allCollected = false;
                         // Row 3 is the bottom straight the train starts on, so toys are picked up
                         // only while the car is on rows 0 to 2. TOY_RANGE 90 is a little more than
                         // one 68-unit tile gap.
-                        if (part.pos.y < 3 && frameDist < TOY_RANGE)
+                        if (part.pos.y < 3 && distance < TOY_RANGE)
                         {
                             toy.collected = true;
                             toy.flying = true;
@@ -361,20 +360,20 @@ namespace ValnoNor.Games.ToyTidy
                     else if (toy.flying)
                     {
                         float moveDist = Time.deltaTime * TOY_SPEED;
-                        if (frameDist <= moveDist)
+                        if (distance <= moveDist)
                         {
-                            toy.gameObject.transform.position = tr.transform.position;
+                            toy.gameObject.transform.position = car.transform.position;
                             toy.gameObject.transform.localScale = new Vector2(0.6f, 0.6f);
                             toy.flying = false;
                         }
                         else
                         {
-                            toy.gameObject.transform.position = new Vector2(toy.gameObject.transform.position.x + diffX / frameDist * moveDist, toy.gameObject.transform.position.y + diffY / frameDist * moveDist);
+                            toy.gameObject.transform.position = new Vector2(toy.gameObject.transform.position.x + diffX / distance * moveDist, toy.gameObject.transform.position.y + diffY / distance * moveDist);
                         }
                     }
                     else
                     {
-                        toy.gameObject.transform.position = tr.transform.position;
+                        toy.gameObject.transform.position = car.transform.position;
                     }
                 }
             }
@@ -386,15 +385,15 @@ namespace ValnoNor.Games.ToyTidy
             {
                 _trainTileDist = _trainTileMaxDist;
             }
-            else if (pc > 0.5f && gotNone)
+            else if (pc > 0.5f && allCollected)
             {
-                GameObject tr = (GameObject)_train[0];
-                TrainPart part = tr.GetComponent<TrainPart>();
+                GameObject leadCar = (GameObject)_train[0];
+                TrainPart part = leadCar.GetComponent<TrainPart>();
                 if ((int)part.pos.y == 3 && (int)part.pos.x == 4)
                 {
                     GameObject trainLastItem = ((GameObject)_train[_train.Count-1]).transform.Find("Item").gameObject;
-                    tk2dSpriteAnimator texTrainItemAnims = trainLastItem.GetComponent<tk2dSpriteAnimator>();
-                    texTrainItemAnims.Play("Idle");
+                    tk2dSpriteAnimator itemAnimator = trainLastItem.GetComponent<tk2dSpriteAnimator>();
+                    itemAnimator.Play("Idle");
                     _gameState = GSTATE_DRAWERS;
                 }
             }
@@ -494,30 +493,30 @@ namespace ValnoNor.Games.ToyTidy
         /// </summary>
         private Vector2 GetStartPos(GameObject tile, int tiletype, int dir)
         {
-            float tileSizeX = (float)(BOARD_GAPX / 2.0f);
-            float tileSizeY = (float)(BOARD_GAPY / 2.0f);
+            float halfTileX = BOARD_GAPX / 2.0f;
+            float halfTileY = BOARD_GAPY / 2.0f;
             
             // straight
             if (tiletype == 1)
             {
                 if (dir == 0)
                 {
-                    return new Vector2(tile.transform.position.x,tile.transform.position.y-tileSizeY);
+                    return new Vector2(tile.transform.position.x,tile.transform.position.y-halfTileY);
                 }
                 else if (dir == 2)
                 {
-                    return new Vector2(tile.transform.position.x,tile.transform.position.y+tileSizeY);
+                    return new Vector2(tile.transform.position.x,tile.transform.position.y+halfTileY);
                 }
             }
             else if (tiletype == 2)
             {
                 if (dir == 1)
                 {
-                    return new Vector2(tile.transform.position.x-tileSizeX,tile.transform.position.y);
+                    return new Vector2(tile.transform.position.x-halfTileX,tile.transform.position.y);
                 }
                 else if (dir == 3)
                 {
-                    return new Vector2(tile.transform.position.x+tileSizeX,tile.transform.position.y);
+                    return new Vector2(tile.transform.position.x+halfTileX,tile.transform.position.y);
                 }
             }
 
@@ -525,44 +524,44 @@ namespace ValnoNor.Games.ToyTidy
             {
                 if (dir == 1)
                 {
-                    return new Vector2(tile.transform.position.x-tileSizeX,tile.transform.position.y);
+                    return new Vector2(tile.transform.position.x-halfTileX,tile.transform.position.y);
                 }
                 else if (dir == 0)
                 {
-                    return new Vector2(tile.transform.position.x,tile.transform.position.y-tileSizeY);
+                    return new Vector2(tile.transform.position.x,tile.transform.position.y-halfTileY);
                 }
             }
             if (tiletype == 4)
             {
                 if (dir == 1)
                 {
-                    return new Vector2(tile.transform.position.x-tileSizeX,tile.transform.position.y);
+                    return new Vector2(tile.transform.position.x-halfTileX,tile.transform.position.y);
                 }
                 else if (dir == 2)
                 {
-                    return new Vector2(tile.transform.position.x,tile.transform.position.y+tileSizeY);
+                    return new Vector2(tile.transform.position.x,tile.transform.position.y+halfTileY);
                 }
             }
             if (tiletype == 5)
             {
                 if (dir == 3)
                 {
-                    return new Vector2(tile.transform.position.x+tileSizeX,tile.transform.position.y);
+                    return new Vector2(tile.transform.position.x+halfTileX,tile.transform.position.y);
                 }
                 else if (dir == 2)
                 {
-                    return new Vector2(tile.transform.position.x,tile.transform.position.y+tileSizeY);
+                    return new Vector2(tile.transform.position.x,tile.transform.position.y+halfTileY);
                 }
             }
             if (tiletype == 6)
             {
                 if (dir == 3)
                 {
-                    return new Vector2(tile.transform.position.x+tileSizeX,tile.transform.position.y);
+                    return new Vector2(tile.transform.position.x+halfTileX,tile.transform.position.y);
                 }
                 else if (dir == 0)
                 {
-                    return new Vector2(tile.transform.position.x,tile.transform.position.y-tileSizeY);
+                    return new Vector2(tile.transform.position.x,tile.transform.position.y-halfTileY);
                 }
             }
             return new Vector2(-1,-1);
@@ -573,30 +572,30 @@ namespace ValnoNor.Games.ToyTidy
         /// </summary>
         private Vector2 GetEndPos(GameObject tile, int tiletype, int dir)
         {
-            float tileSizeX = (float)(BOARD_GAPX / 2.0f);
-            float tileSizeY = (float)(BOARD_GAPY / 2.0f);
+            float halfTileX = BOARD_GAPX / 2.0f;
+            float halfTileY = BOARD_GAPY / 2.0f;
             
             // straight
             if (tiletype == 1)
             {
                 if (dir == 0)
                 {
-                    return new Vector2(tile.transform.position.x,tile.transform.position.y+tileSizeY);
+                    return new Vector2(tile.transform.position.x,tile.transform.position.y+halfTileY);
                 }
                 else if (dir == 2)
                 {
-                    return new Vector2(tile.transform.position.x,tile.transform.position.y-tileSizeY);
+                    return new Vector2(tile.transform.position.x,tile.transform.position.y-halfTileY);
                 }
             }
             else if (tiletype == 2)
             {
                 if (dir == 1)
                 {
-                    return new Vector2(tile.transform.position.x+tileSizeX,tile.transform.position.y);
+                    return new Vector2(tile.transform.position.x+halfTileX,tile.transform.position.y);
                 }
                 else if (dir == 3)
                 {
-                    return new Vector2(tile.transform.position.x-tileSizeX,tile.transform.position.y);
+                    return new Vector2(tile.transform.position.x-halfTileX,tile.transform.position.y);
                 }
             }
 
@@ -604,44 +603,44 @@ namespace ValnoNor.Games.ToyTidy
             {
                 if (dir == 1)
                 {
-                    return new Vector2(tile.transform.position.x,tile.transform.position.y-tileSizeY);
+                    return new Vector2(tile.transform.position.x,tile.transform.position.y-halfTileY);
                 }
                 else if (dir == 0)
                 {
-                    return new Vector2(tile.transform.position.x-tileSizeX,tile.transform.position.y);
+                    return new Vector2(tile.transform.position.x-halfTileX,tile.transform.position.y);
                 }
             }
             if (tiletype == 4)
             {
                 if (dir == 2)
                 {
-                    return new Vector2(tile.transform.position.x-tileSizeX,tile.transform.position.y);
+                    return new Vector2(tile.transform.position.x-halfTileX,tile.transform.position.y);
                 }
                 else if (dir == 1)
                 {
-                    return new Vector2(tile.transform.position.x,tile.transform.position.y+tileSizeY);
+                    return new Vector2(tile.transform.position.x,tile.transform.position.y+halfTileY);
                 }
             }
             if (tiletype == 5)
             {
                 if (dir == 3)
                 {
-                    return new Vector2(tile.transform.position.x,tile.transform.position.y+tileSizeY);
+                    return new Vector2(tile.transform.position.x,tile.transform.position.y+halfTileY);
                 }
                 else if (dir == 2)
                 {
-                    return new Vector2(tile.transform.position.x+tileSizeX,tile.transform.position.y);
+                    return new Vector2(tile.transform.position.x+halfTileX,tile.transform.position.y);
                 }
             }
             if (tiletype == 6)
             {
                 if (dir == 3)
                 {
-                    return new Vector2(tile.transform.position.x,tile.transform.position.y-tileSizeY);
+                    return new Vector2(tile.transform.position.x,tile.transform.position.y-halfTileY);
                 }
                 else if (dir == 0)
                 {
-                    return new Vector2(tile.transform.position.x+tileSizeX,tile.transform.position.y);
+                    return new Vector2(tile.transform.position.x+halfTileX,tile.transform.position.y);
                 }
             }
             
@@ -783,10 +782,10 @@ namespace ValnoNor.Games.ToyTidy
         /// </summary>
         private void CreateLayout()
         {
-            ArrayList toys = new ArrayList();
+            ArrayList toyNums = new ArrayList();
             for (int i=1; i<=MAXTOYS; i++)
             {
-                toys.Add(i);
+                toyNums.Add(i);
             }
             ArrayList availBoard = new ArrayList();
             _missingPieces = new ArrayList();
@@ -794,14 +793,14 @@ namespace ValnoNor.Games.ToyTidy
             {
                 for (int i = 0; i < _board.GetLength(1); i++)
                 {
-                    GameObject t = (GameObject)Instantiate( transform.Find("Game/DragItem").gameObject );
-                    GameObject t2 = (GameObject)Instantiate( transform.Find("Game/DragItem").gameObject );
-                    _tiles[j,i] = t;
+                    GameObject tile = (GameObject)Instantiate( transform.Find("Game/DragItem").gameObject );
+                    GameObject guide = (GameObject)Instantiate( transform.Find("Game/DragItem").gameObject );
+                    _tiles[j,i] = tile;
 
-                    t.transform.position = new Vector2(BOARD_SX + i * BOARD_GAPX, BOARD_SY - j * BOARD_GAPY);
-                    t.transform.parent = transform.Find("Game/Tiles").gameObject.transform;
-                    t2.transform.position = new Vector2(BOARD_SX + i * BOARD_GAPX, BOARD_SY - j * BOARD_GAPY);
-                    t2.transform.parent = transform.Find("Game/Shadow").gameObject.transform;
+                    tile.transform.position = new Vector2(BOARD_SX + i * BOARD_GAPX, BOARD_SY - j * BOARD_GAPY);
+                    tile.transform.parent = transform.Find("Game/Tiles").gameObject.transform;
+                    guide.transform.position = new Vector2(BOARD_SX + i * BOARD_GAPX, BOARD_SY - j * BOARD_GAPY);
+                    guide.transform.parent = transform.Find("Game/Shadow").gameObject.transform;
 
                     Debug.LogError( j + "," + i + " " + _board[j,i] );
                     if (_board[j, i] > 0 && _board[j, i] < 7)
@@ -812,31 +811,31 @@ namespace ValnoNor.Games.ToyTidy
                         {
                             availBoard.Add(new Vector2(j, i));
                         }
-                        tk2dBaseSprite tbs = t.GetComponent<tk2dBaseSprite>();
-                        tbs.SetSprite("track_0" + _board[j, i]);
-                        tbs.SortingOrder = 10;
-                        tk2dBaseSprite tbs2 = t2.GetComponent<tk2dBaseSprite>();
-                        tbs2.SetSprite("track_0" + _board[j, i] + "_guide");
-                        tbs2.SortingOrder = 5;
+                        tk2dBaseSprite tileSprite = tile.GetComponent<tk2dBaseSprite>();
+                        tileSprite.SetSprite("track_0" + _board[j, i]);
+                        tileSprite.SortingOrder = 10;
+                        tk2dBaseSprite guideSprite = guide.GetComponent<tk2dBaseSprite>();
+                        guideSprite.SetSprite("track_0" + _board[j, i] + "_guide");
+                        guideSprite.SortingOrder = 5;
                     }
                     else if (_board[j, i] == 9)
                     {
                         GameObject toy = (GameObject)Instantiate( transform.Find("Game/Toy").gameObject );
                         toy.transform.position = new Vector2(BOARD_SX + i * BOARD_GAPX, BOARD_SY - j * BOARD_GAPY);
                         toy.transform.parent = transform.Find("Game/Toys").gameObject.transform;
-                        int r = Random.Range(0, toys.Count);
-                        int num = (int)toys[r];
-                        toys.RemoveAt(r);
-                        tk2dBaseSprite tbs = toy.GetComponent<tk2dBaseSprite>();
-                        tbs.SetSprite("toy_" + num);
+                        int r = Random.Range(0, toyNums.Count);
+                        int toyNum = (int)toyNums[r];
+                        toyNums.RemoveAt(r);
+                        tk2dBaseSprite toySprite = toy.GetComponent<tk2dBaseSprite>();
+                        toySprite.SetSprite("toy_" + toyNum);
                         _toys.Add( toy.GetComponent<Toy>() );
-                        t.SetActive(false);
-                        t2.SetActive(false);
+                        tile.SetActive(false);
+                        guide.SetActive(false);
                     }
                     else
                     {
-                        t.SetActive(false);
-                        t2.SetActive(false);
+                        tile.SetActive(false);
+                        guide.SetActive(false);
                     }
                 }
             }
@@ -859,7 +858,7 @@ namespace ValnoNor.Games.ToyTidy
             _screenWidth = ZoomPoint( tk2dCamera.Instance.ScreenExtents.size.x );
             _screenHeight = ZoomPoint( tk2dCamera.Instance.ScreenExtents.size.y );
 
-            _carousel = transform.Find("Game/Carousel").gameObject.GetComponent<SB_BaseCarousel>() as SB_BaseCarousel;
+            _carousel = transform.Find("Game/Carousel").gameObject.GetComponent<SB_BaseCarousel>();
             _carouselContentHolder = transform.Find("Game/Carousel/Content").gameObject;
 
             tk2dBaseSprite tbs = transform.Find("Game/Carousel/CarouselBackground").gameObject.GetComponent<tk2dBaseSprite>();
@@ -1076,18 +1075,18 @@ namespace ValnoNor.Games.ToyTidy
         /// </summary>
         protected void PlayPickupVO()
         {
-            int num = 0;
+            int collectedCount = 0;
             for (int i=0; i<_toys.Count; i++)
             {
                 Toy toy = (Toy)_toys[i];
                 if (toy.collected)
                 {
-                    num++;
+                    collectedCount++;
                 }
             }
             ResetIdle();
             int num2 = Random.Range(0, 2);
-            if (num == 1)
+            if (collectedCount == 1)
             {
                 if (num2 == 0)
                 {
@@ -1098,7 +1097,7 @@ namespace ValnoNor.Games.ToyTidy
                     SB_SoundManager.instance.PlayVoiceIfNotPlaying("Localised/VO/Narrator/vo_toy_in_onboard", 1.0f);
                 }
             }
-            else if (num == 2)
+            else if (collectedCount == 2)
             {
                 if (num2 == 0)
                 {
@@ -1532,8 +1531,7 @@ namespace ValnoNor.Games.ToyTidy
             }
             // objectId is passed as the type, so the new item keeps the carousel track index for
             // PlaceItem.
-            GameObject go = CreateNewDragItem(spriteName, aItem.objectId);
-            return go;
+            return CreateNewDragItem(spriteName, aItem.objectId);
         }
 
         private GameObject CreateNewDragItem(string spriteName, int type = 1)
