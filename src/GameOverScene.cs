@@ -322,9 +322,9 @@ public class GameOverScene : SB_GameScene
     /// <summary>
     /// The scene loads only once AnimOff finishes, from UpdateReady.
     /// </summary>
-    private void MenuChoice(int num)
+    private void MenuChoice(int choice)
     {
-        _menuChoice = num;
+        _menuChoice = choice;
         _menu.GetComponent<Animator>().Play("AnimOff");
         _sceneState = SCENE_ANIM_OFF;
     }

@@ -45,7 +45,7 @@ public class IntroScene : SB_GameScene
 		_skipBtn.isActive = true;
 
 
-		_menu = transform.Find("LevelSelect").gameObject as GameObject;
+		_menu = transform.Find("LevelSelect").gameObject;
 		GameObject btnParent = transform.Find("LevelSelect/Panel/Buttons").gameObject;
 
 
@@ -270,15 +270,15 @@ public class IntroScene : SB_GameScene
 
 
 
-	protected void MenuChoice(int num)
+	protected void MenuChoice(int choice)
 	{
 		
 		// The difficulty event is sent only for games with more than one level. It is 1-based, so
 		// index 0 is logged as "Difficulty1".
 		if (_btns.Count > 1)
-				SB_Analytics.instance.GameEvent(SB_AnalyticEventList.GAMEIDS[_gameId], "Difficulty"+(num+1));
+				SB_Analytics.instance.GameEvent(SB_AnalyticEventList.GAMEIDS[_gameId], "Difficulty"+(choice+1));
 		SB_Analytics.instance.GameEvent(SB_AnalyticEventList.GAMEIDS[_gameId], "GameStart");
-		_menuChoice = num;
+		_menuChoice = choice;
 
 		_menu.GetComponent<Animator>().Play("AnimOff");
 		_introState = INTRO_ANIM_OFF;

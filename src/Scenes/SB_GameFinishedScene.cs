@@ -69,7 +69,7 @@ namespace ValnoNor.Scenes
 			// sticker is shown.
 			_stickerId = GetNextSticker();
 
-				_stickerHolder = transform.Find("Panel/StickerHolder").gameObject as GameObject;
+				_stickerHolder = transform.Find("Panel/StickerHolder").gameObject;
 
 				if(null!=_stickerHolder) {
 					_stickerHolder.SetActive(false);
@@ -135,21 +135,21 @@ namespace ValnoNor.Scenes
 		{
 			StickerManager sm = StickerManager.instance;
 
-			var cs = SB_UserProfileManager.instance.CurrentProfile.collectedStickers;
+			var collectedStickers = SB_UserProfileManager.instance.CurrentProfile.collectedStickers;
 
 			char[] delimiterChars = {','};
-			string[] words = cs.Split(delimiterChars);
+			string[] stickerStrings = collectedStickers.Split(delimiterChars);
 
 			for(int i=0; i<_stickerIDs.Length; i++) {
 				int id = _stickerIDs[i];
-				var sdo = sm.GetSticker(id);
-				if(sdo.enabled == true) {
+				var sticker = sm.GetSticker(id);
+				if(sticker.enabled == true) {
 
 					bool found = false;
 
-					for(int j=0; j<words.Length; j++) {
-						int sid = int.Parse(words[j]);
-						if(sid==id) {
+					for(int j=0; j<stickerStrings.Length; j++) {
+						int collectedId = int.Parse(stickerStrings[j]);
+						if(collectedId==id) {
 							found = true;
 							break;
 						}
@@ -250,10 +250,10 @@ namespace ValnoNor.Scenes
 				len = Application.loadedLevelName.Length -1;
 			}
 
-			int maxVal = SB_Globals.GAME_ORDER.Length-1;
+			int lastGameIndex = SB_Globals.GAME_ORDER.Length-1;
 			// The loop stops before the last entry, so the last game in GAME_ORDER has no next
 			// game and the current scene is returned instead.
-			for (int i=0; i<maxVal; i++) {
+			for (int i=0; i<lastGameIndex; i++) {
 				string gameNameSubStr = Application.loadedLevelName.Substring (startPos,len);
 				log("SB_Globals.GAME_ORDER["+i+"]: "+SB_Globals.GAME_ORDER[i]+", Application.loadedLevelName: "+Application.loadedLevelName+", gameNameSubStr: "+gameNameSubStr);
 				if(SB_Globals.GAME_ORDER[i].IndexOf(gameNameSubStr)>-1) {

@@ -283,8 +283,8 @@ namespace ValnoNor.Scenes
                 len = Application.loadedLevelName.Length - 1;
             }
 
-            int gameOrderLen = SB_Globals.GAME_ORDER.Length - 1;
-            for(int i = 0; i < gameOrderLen; i++)
+            int lastGameIndex = SB_Globals.GAME_ORDER.Length - 1;
+            for(int i = 0; i < lastGameIndex; i++)
             {    
                 string gameNameSubStr = Application.loadedLevelName.Substring(startValue, len);
                 log("SB_Globals.GAME_ORDER["+i+"]: "+SB_Globals.GAME_ORDER[i]+", Application.loadedLevelName: "+Application.loadedLevelName+", gameNameSubStr: "+gameNameSubStr);

@@ -20,9 +20,9 @@ namespace ValnoNor.Scenes{
 		private float _idleCounter = 15;
 		private float _idleMax = 15;
 		private int _maxOptions = 6;
-		private float _pulseSpeedHigh = 0.5f;
-		private float _pulseSpeedSlow = 3;
-		private float _pulseCount = 1;
+		private float _pulseIntervalFast = 0.5f;
+		private float _pulseIntervalSlow = 3;
+		private float _pulseTimer = 1;
 		
 		private GameObject _secondHand;
 		private GameObject _minuteHand;
@@ -172,8 +172,8 @@ namespace ValnoNor.Scenes{
 				SB_SoundManager.instance.PlayVoice("Localised/VO/Narrator/vo_menu_tapclock", 1.0f);
 			}
 			
-			_pulseCount -= Time.deltaTime;
-			if (_pulseCount <= 0)
+			_pulseTimer -= Time.deltaTime;
+			if (_pulseTimer <= 0)
 			{
 				GameObject _buttonHolder = transform.Find ("Buttons").gameObject;
 				// Buttons are indexed by child order, which must match GAME_ORDER.
@@ -192,16 +192,16 @@ namespace ValnoNor.Scenes{
 					_initialPulses--;
 					if (_initialPulses == 0)
 					{
-						_pulseCount = _pulseSpeedSlow;
+						_pulseTimer = _pulseIntervalSlow;
 					}
 					else
 					{
-						_pulseCount = _pulseSpeedHigh;	
+						_pulseTimer = _pulseIntervalFast;	
 					}
 				}
 				else
 				{
-					_pulseCount = _pulseSpeedSlow;	
+					_pulseTimer = _pulseIntervalSlow;	
 				}
 			}
 			
@@ -215,8 +215,8 @@ namespace ValnoNor.Scenes{
 		
 		private void MenuPress(Vector3 mpos){
 			GameObject _buttonHolder = transform.Find ("Buttons").gameObject;
-			int _num = _buttonHolder.transform.childCount;
-			for (int i=0; i < _num; i ++ ){
+			int _buttonCount = _buttonHolder.transform.childCount;
+			for (int i=0; i < _buttonCount; i ++ ){
 				GameObject _button = _buttonHolder.transform.GetChild(i).gameObject;
 				// Each button needs a "Back" child with a PolygonCollider2D as its hit area.
 				PolygonCollider2D _hitArea = _button.transform.Find("Back").gameObject.GetComponent<PolygonCollider2D>();

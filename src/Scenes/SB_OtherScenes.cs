@@ -96,7 +96,7 @@ namespace ValnoNor.Scenes
             _titleText.text = SB_Utils.GetNodeValueFromConfigXML("config/copy/help/text", "title_" + gameID, "id");
 
             // Setup Help GameObject holder
-            GameObject tempHolder = transform.Find("help_holder").gameObject;
+            GameObject helpHolder = transform.Find("help_holder").gameObject;
 
             // Get rid of the old clone
             if (_currentHelp != null)
@@ -108,16 +108,16 @@ namespace ValnoNor.Scenes
             }
 
             // Grab game asset and create new help gameObject
-            GameObject tempHelpPrefab = (GameObject) Resources.Load(prefabPath, typeof (GameObject));
+            GameObject helpPrefab = (GameObject) Resources.Load(prefabPath, typeof (GameObject));
             // Resources.Load returns null for a path that does not exist, so the cast and
             // Instantiate depend on every path in HELP_PREFABS being valid.
-            _currentHelp = (GameObject) Instantiate(tempHelpPrefab, tempHolder.transform.position, Quaternion.identity);
+            _currentHelp = (GameObject) Instantiate(helpPrefab, helpHolder.transform.position, Quaternion.identity);
 
             // Set up
-            _currentHelp.transform.parent = tempHolder.transform;
+            _currentHelp.transform.parent = helpHolder.transform;
             // Copies the holder's scale because the clone is placed under the holder after being
             // created at world scale.
-            _currentHelp.transform.localScale = tempHolder.transform.localScale;
+            _currentHelp.transform.localScale = helpHolder.transform.localScale;
 
             // Hide the Panel background
             _currentHelp.transform.Find("bg_trans_60pc").gameObject.SetActive(false);

@@ -193,13 +193,13 @@ namespace ValnoNor.Scenes
             // and screen 800 give 112.
             float centerX = (_carouselWidth- _screenWidth) / 2;
 
-            transform.Find("Carousel/CarouselBackground").transform.position = new Vector3(centerX, carouselBgSprite.transform.position.y, carouselBgSprite.transform.position.z);
+            transform.Find("Carousel/CarouselBackground").position = new Vector3(centerX, carouselBgSprite.transform.position.y, carouselBgSprite.transform.position.z);
 
             float cameraButtonWidth = 140;
 
             // Same rule as centerX for a 140-wide button: screen 800 gives -330, a center 70 in
             // from the left edge.
-            float cbcenterX = (cameraButtonWidth- _screenWidth) / 2;
+            float cameraButtonCenterX = (cameraButtonWidth- _screenWidth) / 2;
 
             // The top edge of the carousel measured from the screen's bottom: half the zoomed
             // screen height below centre plus the carousel height.
@@ -213,7 +213,7 @@ namespace ValnoNor.Scenes
             
             
             _cameraButton = transform.Find("CameraButton").GetComponent<SB_Button>();
-            _cameraButton.transform.position = new Vector3(cbcenterX, 0 - _screenHeight / 2 + _carouselTop / 2, _cameraButton.transform.position.z);
+            _cameraButton.transform.position = new Vector3(cameraButtonCenterX, 0 - _screenHeight / 2 + _carouselTop / 2, _cameraButton.transform.position.z);
             if (!_cameraActive) {
                 _cameraButton.gameObject.SetActive(false);
             }

@@ -230,8 +230,8 @@ namespace ValnoNor.Scenes
         /// Valid slot numbers are 1 to 3; any other value gives null, and HideProfile or
         /// SetupProfile then throw.
         /// </summary>
-        private GameObject GetProfile(int n) {
-            switch (n) {
+        private GameObject GetProfile(int profileId) {
+            switch (profileId) {
                 case 1: return _profile1;
                 case 2: return _profile2;
                 case 3: return _profile3;
@@ -239,8 +239,8 @@ namespace ValnoNor.Scenes
             return null;
         }
         
-        private void HideProfile(int n) {
-            GetProfile(n).SetActive(false);
+        private void HideProfile(int profileId) {
+            GetProfile(profileId).SetActive(false);
         }
 
         protected void SetupProfile(SB_ProfileVO profileVO)
@@ -285,7 +285,7 @@ namespace ValnoNor.Scenes
             {
                 log("--not a custom pic");
                 pictureBorder.SetActive(true);
-                customPic.gameObject.SetActive(false);
+                customPic.SetActive(false);
                 customPic.renderer.enabled = false;
             }
             else
@@ -293,7 +293,7 @@ namespace ValnoNor.Scenes
                 log("--using a custom pic");
                 pic.SetActive(false);
                 pictureBorder.SetActive(true);
-                customPic.gameObject.SetActive(true);
+                customPic.SetActive(true);
                 MeshRenderer customPicRenderer = customPic.GetComponent<MeshRenderer>();
                 // The stored photo texture is placed straight into the material, and the sorting
                 // values draw it above the slot art.
