@@ -63,7 +63,7 @@ namespace ValnoNor.Games.Common
 		void HandleOnRelease (SB_Button btn, string eventType)
 		{
 			// "button_2" gives level choice 2; choices count from 0 though sprites count from 1.
-			int lvlChoice = (int)int.Parse(btn.name.Substring(7, btn.name.Length - 7));
+			int lvlChoice = int.Parse(btn.name.Substring(7, btn.name.Length - 7));
 
 			Debug.Log("level selected: " + lvlChoice);
 				

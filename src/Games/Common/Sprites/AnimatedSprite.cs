@@ -99,7 +99,7 @@ namespace ValnoNor.Games.Common.Sprites
 			_spriteAnimator.Play(name);
 		}
 		
-		public bool CurrentClip(string name)
+		public bool IsCurrentClip(string name)
 		{
 			// Requires an animator; unlike PlayAnimation this does not check for one.
 			if(_spriteAnimator.CurrentClip == null)

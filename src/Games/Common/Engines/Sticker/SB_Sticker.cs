@@ -45,7 +45,7 @@ namespace ValnoNor.Games.Common.Engines.Sticker
 		private float _animationMaxWait = 30;
 		private float _animationMinWait = 10;
 		
-		private float _halfWidth, _halfHeight;
+		private float _halfScreenWidth, _halfScreenHeight;
 		private float _unityToTK2DScaleX, _unityToTK2DScaleY;
 		
 		private BoxCollider2D _collider;
@@ -96,7 +96,7 @@ namespace ValnoNor.Games.Common.Engines.Sticker
 		// Use this for initialization
 		protected override void Start () 
 		{
-			// call base start - NOTE: this is needed to make SB_BaseObject set up the animation controller for animating
+			// call base start - NOTE: this is needed to make SB_Base set up the animation controller for animating
 			base.Start();
 			// reference the collider on this object
 			_collider = GetComponent<BoxCollider2D>();
@@ -106,7 +106,7 @@ namespace ValnoNor.Games.Common.Engines.Sticker
 			
 			PlaySticker();
 			
-			//if m_startDraggingOnLoad is true then start the sticker off in a draging state
+			//if _startDraggingOnLoad is true then start the sticker off in a draging state
 			//allows for scene transitions to start a sticker off in order to make it seamless
 			if (_startDraggingOnLoad)
 			{
@@ -121,8 +121,8 @@ namespace ValnoNor.Games.Common.Engines.Sticker
 			_unityToTK2DScaleX = Screen.width / tk2dCamera.Instance.ScreenExtents.size.x ;
 			_unityToTK2DScaleY = Screen.height / tk2dCamera.Instance.ScreenExtents.size.y;
 			
-			_halfWidth = tk2dCamera.Instance.ScreenExtents.size.x / 2;
-			_halfHeight = tk2dCamera.Instance.ScreenExtents.size.y / 2;
+			_halfScreenWidth = tk2dCamera.Instance.ScreenExtents.size.x / 2;
+			_halfScreenHeight = tk2dCamera.Instance.ScreenExtents.size.y / 2;
 			
 			// Replaces the callback set by AnimatedSprite.Start, so finishing an animation returns
 			// to idle play rather than setting the idle state.
@@ -210,7 +210,7 @@ namespace ValnoNor.Games.Common.Engines.Sticker
 		// Update is called once per frame
 		protected override void Update () 
 		{
-			// Update for SB_BaseObject - since ths derives from it
+			// Update for SB_Base - since ths derives from it
 			base.Update ();
 			
 			switch(_state)
@@ -273,7 +273,7 @@ namespace ValnoNor.Games.Common.Engines.Sticker
 		private bool CheckRemove()
 		{
 			// Compares the offset position with a boundary measured from the bottom of the screen.
-			if ((transform.position.y + _halfHeight) < (tk2dCamera.Instance.ScreenExtents.size.y * _lowerBoundary))
+			if ((transform.position.y + _halfScreenHeight) < (tk2dCamera.Instance.ScreenExtents.size.y * _lowerBoundary))
 			{
 				return true;
 			}
@@ -334,7 +334,7 @@ namespace ValnoNor.Games.Common.Engines.Sticker
 		/// <summary>
 		/// Handles plaing the idle animation on complete
 		/// </summary>
-		private void OnAnimationComplete( tk2dSpriteAnimator sprite, tk2dSpriteAnimationClip clip)
+		private void OnAnimationComplete( tk2dSpriteAnimator animator, tk2dSpriteAnimationClip clip)
 		{
 			_spriteAnimator.Play(sprite_name + sprite_idle);
 		}
@@ -362,7 +362,7 @@ namespace ValnoNor.Games.Common.Engines.Sticker
 		}
 		
 		/// <summary>
-		/// Checks if the object is airborne - using m_position.y would not consider the half height of the sprite
+		/// Checks if the object is airborne - using _position.y would not consider the half height of the sprite
 		/// </summary>
 		/// <returns><c>true</c>, if airborne was checked, <c>false</c> otherwise.</returns>
 		private bool CheckAirborne()
@@ -370,7 +370,7 @@ namespace ValnoNor.Games.Common.Engines.Sticker
 			// Floating stickers never fall, so they are placed at once where dropped.
 			if ( _stickerType != FLOATING_STICKER)
 			{
-				if ((transform.position.y + _halfHeight) > (tk2dCamera.Instance.ScreenExtents.size.y * _upperBoundary))
+				if ((transform.position.y + _halfScreenHeight) > (tk2dCamera.Instance.ScreenExtents.size.y * _upperBoundary))
 				{
 					return true;
 				}
@@ -391,7 +391,7 @@ namespace ValnoNor.Games.Common.Engines.Sticker
 			newPosition.y += _velocity.y * Time.deltaTime;
 			
 			float floor = tk2dCamera.Instance.ScreenExtents.size.y * _upperBoundary;
-			float bottom = newPosition.y + _halfHeight;
+			float bottom = newPosition.y + _halfScreenHeight;
 			// Stops accumulating speed once below the floor; the position is not snapped back, and
 			// UpdatePlacing settles it next frame.
 			if (bottom <= floor)
@@ -406,8 +406,8 @@ namespace ValnoNor.Games.Common.Engines.Sticker
 		{
 			Vector3 newPosition = transform.position;
 			// Mouse pixels to tk2d units, shifted so the screen centre is the origin.
-			float x = Input.mousePosition.x / _unityToTK2DScaleX - _halfWidth;
-			float y = Input.mousePosition.y / _unityToTK2DScaleY - _halfHeight;
+			float x = Input.mousePosition.x / _unityToTK2DScaleX - _halfScreenWidth;
+			float y = Input.mousePosition.y / _unityToTK2DScaleY - _halfScreenHeight;
 			
 			newPosition.x = x;
 			newPosition.y = y;
