@@ -79,22 +79,22 @@ public class DreamingTests : PlayTest
 		Assert.True(flamingo.position.y > 100);
 		Wait(3);
 		Assert.Equal(60.8f, flamingo.position.y, 2);
-		tk2dSpriteAnimator clips = flamingo.Find("Sticker").GetComponent<tk2dSpriteAnimator>();
-		Assert.Equal("Flamingo/Idle", clips.CurrentClip.name);
+		tk2dSpriteAnimator animator = flamingo.Find("Sticker").GetComponent<tk2dSpriteAnimator>();
+		Assert.Equal("Flamingo/Idle", animator.CurrentClip.name);
 
 		Input.MouseDown(512, 474);
 		Host.Frame();
 		Input.MouseUp(512, 474);
 		Host.Frame();
-		Assert.Equal("Flamingo/Animate", clips.CurrentClip.name);
+		Assert.Equal("Flamingo/Animate", animator.CurrentClip.name);
 
 		// Two pictures within the same second, pressed at the camera button; a press on the first puts it away.
-		Vector3 camera = Host.FindActive("CameraButton")[0].transform.position;
-		Click(camera);
+		Vector3 cameraButton = Host.FindActive("CameraButton")[0].transform.position;
+		Click(cameraButton);
 		Wait(1);
 		Assert.Single(Host.FindActive("PhotoHolder/Photo"));
 		Click(Vector3.zero);
-		Click(camera);
+		Click(cameraButton);
 		Wait(1);
 		string[] saved = Host.Lines.Where(l => l.Contains("screenshot finished saving to ")).Select(l => l.Substring(l.IndexOf(" to ") + 4)).ToArray();
 		Assert.Equal(2, saved.Distinct().Count(File.Exists));

@@ -11,7 +11,7 @@ public class MenuTests : PlayTest
 {
 	static GameObject Find(string name) { return Host.FindActive(name).Single(); }
 	static string TextOf(string name) { return Find(name).GetComponent<Text>().text; }
-	static string Anim(string name) { return Host.Show().Split('\n').Single(l => l.Trim().StartsWith(name + " @")); }
+	static string ShownLine(string name) { return Host.Show().Split('\n').Single(l => l.Trim().StartsWith(name + " @")); }
 
 	[Fact]
 	public void MainMenuGreetsPulsesTheFirstUnplayedGameAndATapLoadsItsIntro()
@@ -25,10 +25,10 @@ public class MenuTests : PlayTest
 
 		Wait(2);
 		Assert.True(Line("vo_menu_whatfirst") > Line("vo_menu_play"));
-		Assert.Contains("anim=Pulse", Anim("ToyTidy"));
-		Assert.DoesNotContain("anim=", Anim("DanceMat"));
+		Assert.Contains("anim=Pulse", ShownLine("ToyTidy"));
+		Assert.DoesNotContain("anim=", ShownLine("DanceMat"));
 		Wait(0.5f);
-		Assert.Contains("anim=Pulse", Anim("StarSymphony"));
+		Assert.Contains("anim=Pulse", ShownLine("StarSymphony"));
 
 		float minute = DateTime.Now.Minute, angle = Find("Minutes").transform.eulerAngles.z;
 		Assert.InRange((angle - (360 - minute * 6) + 720 + 3) % 360, 0, 9);
@@ -74,7 +74,7 @@ public class MenuTests : PlayTest
 		Assert.True(SB_SoundManager.instance.mute);
 		Wait(15);
 		Assert.True(Printed("Voice: Localised/VO/Narrator/vo_menu_tapclock (muted)"));
-		Assert.Contains("sprite=sound_off", Anim("SB_SoundToggleControls"));
+		Assert.Contains("sprite=sound_off", ShownLine("SB_SoundToggleControls"));
 
 		Tap("SB_SoundToggleControls");
 		Wait(15);
@@ -146,7 +146,7 @@ public class MenuTests : PlayTest
 			Click(next);
 			Wait(0.1f);
 			Assert.Equal(titles[page % 6], TextOf("text/title"));
-			if (page == 1) Assert.Contains("anim=Tutorial1", Anim("DanceMat_GameHelp_Prefab(Clone)"));
+			if (page == 1) Assert.Contains("anim=Tutorial1", ShownLine("DanceMat_GameHelp_Prefab(Clone)"));
 		}
 		for (int page = 5; page >= 0; page--)
 		{

@@ -31,7 +31,7 @@ public class TeethCleanTests : PlayTest
 	/// <summary>Brushes the character on until no crumb is stuck, then waits for the next one or the outro.</summary>
 	static GameObject CleanOne()
 	{
-		int on = Count("SndWoosh");
+		int wooshes = Count("SndWoosh");
 		GameObject who = Host.FindActive("Crumb(Clone)")[0].transform.parent.parent.gameObject;
 		for (Crumb[] left = Stuck(); left.Length > 0; left = Stuck())
 		{
@@ -42,7 +42,7 @@ public class TeethCleanTests : PlayTest
 		bool bird = who.name == "Flamingo" || who.name == "Duck";
 		Assert.Equal(bird, Active("Brush/Cloth"));
 		Assert.Equal(!bird, Active("Brush/Brush"));
-		Until(() => Count("SndWoosh") > on || Scene != "TeethCleanGame", 10);
+		Until(() => Count("SndWoosh") > wooshes || Scene != "TeethCleanGame", 10);
 		return who;
 	}
 

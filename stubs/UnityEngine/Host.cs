@@ -230,7 +230,7 @@ namespace UnityEngine
 			foreach (GameObject g in map.Values.OfType<GameObject>())
 				foreach (Component c in g.components) Remap(c, map);
 			Register(copy);
-			return original is Component oc ? (Object)map[oc] : copy;
+			return original is Component oc ? map[oc] : copy;
 		}
 
 		static GameObject Clone(GameObject src, Transform parent, Dictionary<Object, Object> map)

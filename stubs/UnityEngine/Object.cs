@@ -36,7 +36,7 @@ namespace UnityEngine
 		}
 		public static Object Instantiate(Object original) { return Host.Instantiate(original, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Host.Instantiate(original, position, rotation); }
-		public static T FindObjectOfType<T>() where T : Object { return (T)(object)Host.Live<T>().FirstOrDefault(); }
+		public static T FindObjectOfType<T>() where T : Object { return Host.Live<T>().FirstOrDefault(); }
 	}
 
 	public sealed class GameObject : Object

@@ -173,7 +173,7 @@ namespace UnityEngine
 	public static class PlayerPrefs
 	{
 		static Dictionary<string, string> values;
-		static string File { get { return Path.Combine(Host.DataPath, "PlayerPrefs.txt"); } }
+		static string FilePath { get { return Path.Combine(Host.DataPath, "PlayerPrefs.txt"); } }
 
 		internal static void Reload() { values = null; }
 		static Dictionary<string, string> Values
@@ -182,8 +182,8 @@ namespace UnityEngine
 			{
 				if (values != null) return values;
 				values = new Dictionary<string, string>();
-				if (System.IO.File.Exists(File))
-					foreach (string line in System.IO.File.ReadAllLines(File))
+				if (File.Exists(FilePath))
+					foreach (string line in File.ReadAllLines(FilePath))
 					{
 						int tab = line.IndexOf('\t');
 						if (tab > 0) values[Unescape(line.Substring(0, tab))] = Unescape(line.Substring(tab + 1));
@@ -213,7 +213,7 @@ namespace UnityEngine
 		public static void Save()
 		{
 			Directory.CreateDirectory(Host.DataPath);
-			System.IO.File.WriteAllLines(File, Values.Select(kv => Escape(kv.Key) + "\t" + Escape(kv.Value)));
+			File.WriteAllLines(FilePath, Values.Select(kv => Escape(kv.Key) + "\t" + Escape(kv.Value)));
 		}
 	}
 
