@@ -127,13 +127,13 @@ namespace ValnoNor.Games.Dreaming
 				}
 
 				// The parent is moved, not this object, so it and its siblings fall together.
-				GameObject mat = gameObject.transform.parent.gameObject;
-				mat.transform.position = new Vector3(mat.transform.position.x, mat.transform.position.y - _fallspeed * Time.deltaTime, mat.transform.position.z);
+				GameObject holder = gameObject.transform.parent.gameObject;
+				holder.transform.position = new Vector3(holder.transform.position.x, holder.transform.position.y - _fallspeed * Time.deltaTime, holder.transform.position.z);
 
 				// Snapping to ground stops an overshoot on a large frame step.
-				if (mat.transform.position.y <= _groundlevel)
+				if (holder.transform.position.y <= _groundlevel)
 				{
-					mat.transform.position = new Vector3(mat.transform.position.x, _groundlevel, mat.transform.position.z);
+					holder.transform.position = new Vector3(holder.transform.position.x, _groundlevel, holder.transform.position.z);
 					_fallspeed = 0;
 					_falling = false;
 					PlayAnim();
@@ -164,8 +164,8 @@ namespace ValnoNor.Games.Dreaming
 		/// </summary>
 		public string DataString()
 		{
-			GameObject mat = gameObject.transform.parent.gameObject;
-			return objectId + "," + mat.transform.localPosition.x.ToString(CultureInfo.InvariantCulture) + "," + mat.transform.localPosition.y.ToString(CultureInfo.InvariantCulture) + "," + mat.transform.localPosition.z.ToString(CultureInfo.InvariantCulture) + "," + mat.transform.localScale.x.ToString(CultureInfo.InvariantCulture) + "," + mat.transform.localScale.y.ToString(CultureInfo.InvariantCulture) + "," + mat.transform.localScale.z.ToString(CultureInfo.InvariantCulture);
+			GameObject holder = gameObject.transform.parent.gameObject;
+			return objectId + "," + holder.transform.localPosition.x.ToString(CultureInfo.InvariantCulture) + "," + holder.transform.localPosition.y.ToString(CultureInfo.InvariantCulture) + "," + holder.transform.localPosition.z.ToString(CultureInfo.InvariantCulture) + "," + holder.transform.localScale.x.ToString(CultureInfo.InvariantCulture) + "," + holder.transform.localScale.y.ToString(CultureInfo.InvariantCulture) + "," + holder.transform.localScale.z.ToString(CultureInfo.InvariantCulture);
 		}
 
 		override protected void OnDestroy()
