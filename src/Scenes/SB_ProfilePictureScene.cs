@@ -193,7 +193,7 @@ namespace ValnoNor.Scenes
             // and screen 800 give 112.
             float centerX = (_carouselWidth- _screenWidth) / 2;
 
-            transform.Find("Carousel/CarouselBackground").position = new Vector3(centerX, carouselBgSprite.transform.position.y, carouselBgSprite.transform.position.z);
+            carouselBgSprite.transform.position = new Vector3(centerX, carouselBgSprite.transform.position.y, carouselBgSprite.transform.position.z);
 
             float cameraButtonWidth = 140;
 

@@ -873,7 +873,7 @@ namespace ValnoNor.Games.ToyTidy
 
             _carousel.transform.position = new Vector3(_carousel.transform.position.x, 0-(_screenHeight / 2.0f) + _carouselTop, _carousel.transform.position.z);
 
-            transform.Find("Game/Carousel/CarouselBackground").transform.position = new Vector3(offsetX, tbs.transform.position.y, tbs.transform.position.z);
+            tbs.transform.position = new Vector3(offsetX, tbs.transform.position.y, tbs.transform.position.z);
 
             _tickBounds = new Vector2(_screenWidth/2.0f - 50.0f, offsetY + _carouselHeight);
 
